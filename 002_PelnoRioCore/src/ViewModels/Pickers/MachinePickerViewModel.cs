@@ -1,0 +1,179 @@
+namespace PelnoRio.Core.ViewModels.Pickers
+{
+	using System.Collections.Generic;
+	using System.Linq;
+	using System.Threading.Tasks;
+	using System.Windows.Input;
+	using Adapters;
+	using MvvmCross.Commands;
+	using Helpers;
+	using Microsoft.Extensions.Logging;
+	using Models;
+	using Models.API.Machines;
+	using MvvmCross;
+	using MvvmCross.Navigation;
+	using Services.Pickers;
+
+	/// <summary>
+	/// Single-choice picker that closes with the picked machine's model.
+	/// </summary>
+	[Preserve(AllMembers = true)]
+	public class MachinePickerViewModel : ViewModelResultBase<MachineModel>, IPickerViewModelBase
+	{
+		#region Fields
+
+		private readonly IPickerService _pickerService;
+
+		private IList<MachinePickerItemViewModel> _allData;
+		private IList<MachinePickerItemViewModel> _data;
+		private string _filterText;
+		private ICommand _refreshCommand;
+		private ICommand _pickCommand;
+		private ICommand _cancelCommand;
+		private ICommand _setFavoriteCommand;
+
+		#endregion
+
+		#region Properties
+
+		public string Title => Resources["MachinePickerPageTitle"];
+
+		public IVirtualKeyboardAdapter VirtualKeyboardAdapter { get; }
+
+		public IList<MachinePickerItemViewModel> Data
+		{
+			get => _data;
+			set => SetProperty(ref _data, value);
+		}
+
+		public string FilterText
+		{
+			get => _filterText;
+			set
+			{
+				// Stored first because PerformFilterAsync reads FilterText.
+				SetProperty(ref _filterText, value);
+
+				// Not awaited, so overlapping filters can finish out of order.
+				PerformFilterAsync().DiscardTask();
+			}
+		}
+
+		#endregion
+
+		#region Commands
+
+		public ICommand RefreshCommand => _refreshCommand
+										  ?? (_refreshCommand = new ExtendedMvxAsyncCommand(() => ReloadAsync(true)));
+		public ICommand PickCommand => _pickCommand
+									   ?? (_pickCommand = new MvxCommand<MachinePickerItemViewModel>(Pick));
+		public ICommand CancelCommand => _cancelCommand
+										 ?? (_cancelCommand = new ExtendedMvxAsyncCommand(CloseAsync));
+		public ICommand SetFavoriteCommand => _setFavoriteCommand
+											  ?? (_setFavoriteCommand = new ExtendedMvxAsyncCommand<MachinePickerItemViewModel>(SetFavoriteAsync));
+
+		#endregion
+
+		#region Constructors
+
+		public MachinePickerViewModel(IPickerService pickerService,
+									  ILocaleAdapter localeAdapter,
+									  IDeviceInfoAdapter deviceInfoAdapter,
+									  IExtendedUserDialogs dialogs,
+									  IMvxNavigationService navigationService,
+									  ILoggerFactory loggerFactory,
+									  IVirtualKeyboardAdapter virtualKeyboardAdapter)
+			: base(localeAdapter, deviceInfoAdapter, dialogs, navigationService, loggerFactory)
+		{
+			_pickerService = pickerService;
+			VirtualKeyboardAdapter = virtualKeyboardAdapter;
+		}
+
+		#endregion
+
+		#region ViewModelBase
+
+		public override Task PostInitialize()
+		{
+			return ReloadAsync(false);
+		}
+
+		#endregion
+
+		#region Service methods
+
+		/// <summary>
+		/// A failed load shows an error and keeps the previous list.
+		/// </summary>
+		private async Task ReloadAsync(bool forceRefresh)
+		{
+			IsBusy = true;
+			var response = await _pickerService.GetMachinesAsync(forceRefresh);
+			// Reset before the result is handled, on success and failure alike.
+			IsBusy = false;
+
+			if (response.IsOk)
+			{
+				_allData = response.Data;
+
+				await PerformFilterAsync();
+			}
+			else
+			{
+				ShowError(string.Format(Resources["MachinePickerPageErrorLoading"], response.Error));
+			}
+		}
+
+		private async Task PerformFilterAsync()
+		{
+			// Locals stop a concurrent reload or filter change from affecting this pass.
+			var allData = _allData;
+			var filter = FilterText;
+
+			if (allData == null)
+			{
+				Data = null;
+			}
+			else if (string.IsNullOrEmpty(filter))
+			{
+				Data = allData;
+			}
+			else
+			{
+				// Filtered on a worker thread into a new list.
+				Data = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+			}
+		}
+
+		/// <summary>
+		/// The favorite flag follows the service result; on false it stays as it was.
+		/// </summary>
+		private async Task SetFavoriteAsync(MachinePickerItemViewModel item)
+		{
+			if (item.IsFavorite)
+			{
+				if (await _pickerService.RemoveFavoriteAsync(item.Model))
+				{
+					item.IsFavorite = false;
+				}
+
+				return;
+			}
+
+			if (await _pickerService.SetFavoriteAsync(item.Model))
+			{
+				item.IsFavorite = true;
+			}
+		}
+
+		/// <summary>
+		/// Closes at once with the tapped item's model; no selection state is kept.
+		/// </summary>
+		private void Pick(MachinePickerItemViewModel item)
+		{
+			CloseAsync(item.Model);
+		}
+
+		#endregion
+	}
+}
