@@ -17,14 +17,13 @@ using PelnoRio.Core.Services.Maintenance;
 using PelnoRio.Core.Services.Pickers;
 using PelnoRio.Core.Services.Reports;
 using PelnoRio.Core.Services.Storage;
-using PelnoRio.Core.Services.Telematics;
 using PelnoRio.Core.Services.Trackers;
 using PelnoRio.Core.Services.UserAuth;
 using PelnoRio.Core.ViewModels;
 using PelnoRio.Core.ViewModels.Main;
 using PelnoRio.Core.ViewModels.UserAuth;
-using Sorba.PasswordAutofill.Core;
-using Sorba.HttpClient.Extensions;
+using Seldenor.PasswordAutofill.Core;
+using Seldenor.HttpClient.Extensions.Core;
 using Xamarin.Essentials.Implementation;
 using Xamarin.Essentials.Interfaces;
 
@@ -62,7 +61,7 @@ namespace PelnoRio.Core
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IGeocoding, GeocodingImplementation>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IInMemorySettings, InMemorySettings>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISettingsAdapter, SettingsAdapter>();
-            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISorbaUriBuilder, SorbaUriBuilder>();
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISeldenorUriBuilder, SeldenorUriBuilder>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISQLiteDatabase, SQLiteDatabase>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IDeviceInfo, DeviceInfoImplementation>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IAppInfo, AppInfoImplementation>();
@@ -70,9 +69,9 @@ namespace PelnoRio.Core
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IHttpClientService, HttpClientService>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IApiService, ApiService>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ILicenseValidationService, LicenseValidationService>();
-            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISorbaBackendConfigurationProvider, SorbaBackendConfigurationProvider>();
-            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISorbaWebApiClientIdProvider, SorbaWebApiClientIdProvider>();
-            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISorbaDomainService, SorbaDomainService>();
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISeldenorBackendConfigurationProvider, SeldenorBackendConfigurationProvider>();
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISeldenorWebApiClientIdProvider, SeldenorWebApiClientIdProvider>();
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISeldenorDomainService, SeldenorDomainService>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IUserAuthService, UserAuthService>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IMachinesService, MachinesService>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IDocumentsService, DocumentsService>();

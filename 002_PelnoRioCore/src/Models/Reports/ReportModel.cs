@@ -88,13 +88,13 @@ namespace PelnoRio.Core.Models.Reports
         {
             switch(self) {
                 case ReportStatus.Done:
-                    return resources[nameof(Strings.ReportItemViewModelStatusDone)];
+                    return resources[nameof(AppStrings.ReportItemViewModelStatusDone)];
                 case ReportStatus.Planned:
-                    return resources[nameof(Strings.ReportItemViewModelStatusPlanned)];
+                    return resources[nameof(AppStrings.ReportItemViewModelStatusPlanned)];
                 case ReportStatus.InWork:
-                    return resources[nameof(Strings.ReportItemViewModelStatusInWork)];
+                    return resources[nameof(AppStrings.ReportItemViewModelStatusInWork)];
                 case ReportStatus.NotPerformed:
-                    return resources[nameof(Strings.ReportItemViewModelStatusNotPerformed)];
+                    return resources[nameof(AppStrings.ReportItemViewModelStatusNotPerformed)];
                 default:
                     throw new NotSupportedException($"{self} is not supported");
             }

@@ -103,8 +103,8 @@ namespace PelnoRio.Core.Services.Documents
                         var reportGuid = container.ReportGuid;
 
                         List<ReportAttachmentModel> result = await sqlite.Table<ReportAttachmentModel>().Where(next =>
-                            next.SorbaUserId == databaseUserId &&
-                            next.SorbaDomain == databaseDomain &&
+                            next.SeldenorUserId == databaseUserId &&
+                            next.SeldenorDomain == databaseDomain &&
                             next.ReportGuid == reportGuid
                         ).ToListAsync();
 
@@ -419,8 +419,8 @@ namespace PelnoRio.Core.Services.Documents
                 await sqlite.InsertAsync(
                     new ReportAttachmentModel
                     {
-                        SorbaUserId = _database.DatabaseUserId,
-                        SorbaDomain = _database.DatabaseDomain,
+                        SeldenorUserId = _database.DatabaseUserId,
+                        SeldenorDomain = _database.DatabaseDomain,
                         ReportGuid = reportGuid,
                         RemotePath = fullPath
                     }

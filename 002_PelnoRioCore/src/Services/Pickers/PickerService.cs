@@ -23,7 +23,7 @@ using System.Threading.Tasks;
 
 namespace PelnoRio.Core.Services.Pickers
 {
-    [Preserve(AllMembers = true)]
+    [MvvmCross.Preserve(AllMembers = true)]
     public class PickerService : IPickerService
     {
         private readonly IApiService _apiService;

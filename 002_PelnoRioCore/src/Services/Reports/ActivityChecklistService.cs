@@ -66,8 +66,8 @@ namespace PelnoRio.Core.Services.Reports
 						var domain = _database.DatabaseDomain;
 						return await sqlite.Table<ActivityChecklistItemModel>()
 						                   .Where(next => next.ReportGuid == reportGuid
-						                                  && next.SorbaUserId == userId
-						                                  && next.SorbaDomain == domain)
+						                                  && next.SeldenorUserId == userId
+						                                  && next.SeldenorDomain == domain)
 						                   .ToArrayAsync();
 					}, "GetChecklistAsync");
 
@@ -129,8 +129,8 @@ namespace PelnoRio.Core.Services.Reports
 					var domain = _database.DatabaseDomain;
 					var models = await sqlite.Table<ActivityChecklistItemModel>()
 					                         .Where(next => next.ReportGuid == reportGuid
-					                                        && next.SorbaUserId == userId
-					                                        && next.SorbaDomain == domain
+					                                        && next.SeldenorUserId == userId
+					                                        && next.SeldenorDomain == domain
 					                                        && next.Group == group
 					                                        && next.Text == text)
 					                         .ToListAsync();
@@ -143,8 +143,8 @@ namespace PelnoRio.Core.Services.Reports
 					// Success means exactly one row was inserted.
 					return await sqlite.InsertAsync(new ActivityChecklistItemModel
 					{
-						SorbaUserId = userId,
-						SorbaDomain = domain,
+						SeldenorUserId = userId,
+						SeldenorDomain = domain,
 						ReportGuid = reportGuid,
 						Group = group,
 						Text = text
@@ -162,8 +162,8 @@ namespace PelnoRio.Core.Services.Reports
 					var domain = _database.DatabaseDomain;
 					var models = await sqlite.Table<ActivityChecklistItemModel>()
 					                         .Where(next => next.ReportGuid == reportGuid
-					                                        && next.SorbaUserId == userId
-					                                        && next.SorbaDomain == domain
+					                                        && next.SeldenorUserId == userId
+					                                        && next.SeldenorDomain == domain
 					                                        && next.Group == group
 					                                        && next.Text == text)
 					                         .ToListAsync();

@@ -158,8 +158,8 @@ namespace PelnoRio.Core.Services.Reports
                                                                                              Lsta = x.WageType,
                                                                                              LstaGroup
                                                                                                  = long.Parse(x.WageTypeGroup),
-                                                                                             ZeitVon = x.From ?? 0,
-                                                                                             ZeitBis = x.To ?? 0,
+                                                                                             ZeitVon = x.From ?? TimeSpan.Zero,
+                                                                                             ZeitBis = x.To ?? TimeSpan.Zero,
                                                                                              Menge = x.GetDisplayedDuration()
                                                                                          })
                                                                                  .ToList());

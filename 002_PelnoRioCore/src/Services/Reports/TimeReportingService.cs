@@ -13,7 +13,7 @@ using PelnoRio.Core.ViewModels.Reports;
 
 namespace PelnoRio.Core.Services.Reports
 {
-    [Preserve(AllMembers = true)]
+    [MvvmCross.Preserve(AllMembers = true)]
     public class TimeReportingService : ITimeReportingService
     {
         #region Private fields/properties
@@ -110,8 +110,8 @@ namespace PelnoRio.Core.Services.Reports
             {
                 var rvalue = new TimeReportingModel
                 {
-                    SorbaUserId = _database.DatabaseUserId,
-                    SorbaDomain = _database.DatabaseDomain,
+                    SeldenorUserId = _database.DatabaseUserId,
+                    SeldenorDomain = _database.DatabaseDomain,
                     EmployeeDetailId = employeeDetailModel.RowId
                 };
 
@@ -194,7 +194,7 @@ namespace PelnoRio.Core.Services.Reports
                 var report = await sqlite.Table<ReportModel>().Where(next => next.Guid == employeeDetailModel.ReportGuid).Take(1).FirstAsync();
 
                 var nextReportsForDay = await sqlite.Table<ReportModel>()
-                    .Where(next => next.Date == report.Date && next.SorbaUserId == report.SorbaUserId && next.SorbaDomain == report.SorbaDomain)
+                    .Where(next => next.Date == report.Date && next.SeldenorUserId == report.SeldenorUserId && next.SeldenorDomain == report.SeldenorDomain)
                     .ToListAsync();
 
                 var nextEmployeeDetails = new List<ReportEmployeeDetailModel>();

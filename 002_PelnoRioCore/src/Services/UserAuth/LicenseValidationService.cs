@@ -51,7 +51,7 @@ namespace PelnoRio.Core.Services.UserAuth
             if (license.Data.IgnoreAppLicenses)
             {
                 _log.LogDebug("User has a wildcard license");
-                return new LicenseModel(hasLicense: true, werkstatt: true, werkstattConstructionManager: true, gps: true);
+                return new LicenseModel(isValid: true, werkstattApp: true, werkstattConstructionManagerApp: true, gpsApp: true);
             }
 
             if (license.Data.AppIds == null)
@@ -98,10 +98,10 @@ namespace PelnoRio.Core.Services.UserAuth
 
             // IndexOf keeps each flag tied to its id even if the order of trackerAppIds changes.
             return new LicenseModel(
-                hasLicense: true,
-                werkstatt: foundAppIds[Array.IndexOf(trackerAppIds, WerkstattAppId)],
-                werkstattConstructionManager: foundAppIds[Array.IndexOf(trackerAppIds, WerkstattConstructionManagerAppId)],
-                gps: foundAppIds[Array.IndexOf(trackerAppIds, GpsAppId)]
+                isValid: true,
+                werkstattApp: foundAppIds[Array.IndexOf(trackerAppIds, WerkstattAppId)],
+                werkstattConstructionManagerApp: foundAppIds[Array.IndexOf(trackerAppIds, WerkstattConstructionManagerAppId)],
+                gpsApp: foundAppIds[Array.IndexOf(trackerAppIds, GpsAppId)]
                 );
         }
     }

@@ -10,12 +10,11 @@ using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using PelnoRio.Core.Adapters;
-using PelnoRio.Core.Constants;
 using PelnoRio.Core.Helpers;
-using PelnoRio.Core.Messages;
 using PelnoRio.Core.Models;
 using PelnoRio.Core.Models.API;
 using PelnoRio.Core.Models.API.Documents;
+using PelnoRio.Core.Models.Device;
 using PelnoRio.Core.Resources;
 using PelnoRio.Core.Services.Documents;
 using Microsoft.Extensions.Logging;
@@ -249,7 +248,7 @@ namespace PelnoRio.Core.ViewModels.Documents
             {
                 // On iOS every file goes to the in-app previewer. Elsewhere only images do, and
                 // other files are handed to the platform to open.
-                if (DeviceInfoAdapter.OSInfo.Type == OSPlatform.iOS || StringExtentions.IsImagePath(item.FullPath))
+                if (DeviceInfoAdapter.OSInfo.Type == OSType.iOS || StringExtentions.IsImagePath(item.FullPath))
                 {
                     await NavigateAsync<FilePreviewerViewModel, FilePreviewerViewModel.Data>(new FilePreviewerViewModel.Data(item.Name, downloadResult.Data));
                 }

@@ -14,7 +14,7 @@ using PelnoRio.Core.Services.Trackers;
 using PelnoRio.Core.Models;
 using PelnoRio.Core.Models.API.Documents;
 using PelnoRio.Core.Models.API.Machines;
-using PelnoRio.Core.Models.API.Trackers;
+using PelnoRio.Core.Models.API.Tracker;
 using PelnoRio.Core.Models.API.History;
 using PelnoRio.Core.ViewModels.Documents;
 using Drawing = System.Drawing;

@@ -1,4 +1,5 @@
 using PelnoRio.Core.Adapters;
+using PelnoRio.Core.Models.Device;
 
 namespace PelnoRio.Core.ViewModels.Main
 {
@@ -71,7 +72,7 @@ namespace PelnoRio.Core.ViewModels.Main
 				// unchanged.
 				SetProperty(ref _isSelected, value);
 
-				if (OSType == DeviceInfoAdapterExtensions.OSType.iOS)
+				if (OSType == OSType.iOS)
 					this.RaisePropertiesChanged(nameof(this.Icon), nameof(this.Title));
 			}
 		}

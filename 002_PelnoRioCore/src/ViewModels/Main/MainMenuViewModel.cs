@@ -34,7 +34,7 @@ namespace PelnoRio.Core.ViewModels.Main
         public ObservableCollection<MainMenuItemViewModel> MenuItems => _menuItems;
         public string Username => _settingsAdapter.UserFullName;
         public string Email => _settingsAdapter.UserId;
-        public string Domain => _settingsAdapter.SorbaDomain;
+        public string Domain => _settingsAdapter.SeldenorDomain;
         #endregion
 
         #region Commands

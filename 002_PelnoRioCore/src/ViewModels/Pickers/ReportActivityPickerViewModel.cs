@@ -31,7 +31,7 @@ namespace PelnoRio.Core.ViewModels.Pickers
         #endregion
 
         #region properties
-        public override string Title => Resources["ReportActivityPickerPageTitle"];
+        public string Title => Resources["ReportActivityPickerPageTitle"];
 
         public IVirtualKeyboardAdapter VirtualKeyboardAdapter { get; }
 

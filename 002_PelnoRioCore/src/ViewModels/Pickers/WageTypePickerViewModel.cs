@@ -33,7 +33,7 @@ namespace PelnoRio.Core.ViewModels.Pickers
         #endregion
 
         #region properties
-        public override string Title => Resources["WageTypePickerPageTitle"];
+        public string Title => Resources["WageTypePickerPageTitle"];
 
         public IVirtualKeyboardAdapter VirtualKeyboardAdapter { get; }
 

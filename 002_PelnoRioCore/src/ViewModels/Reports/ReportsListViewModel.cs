@@ -111,7 +111,7 @@ namespace PelnoRio.Core.ViewModels.Reports
 			IReportSubmittingService reportSubmittingService,
 			IExtendedUserDialogs dialogs,
 			ILoggerFactory loggerFactory)
-			: base(localeAdapter, deviceInfoAdapter, dialogs: dialogs, loggerFactory: loggerFactory)
+			: base(localeAdapter, deviceInfoAdapter, dialogs, null, loggerFactory)
 		{
 			_settingsAdapter = settingsAdapter;
 			_reportsService = reportsService;

@@ -28,7 +28,7 @@ namespace PelnoRio.Core.ViewModels.Reports
             /// </summary>
             public bool IsForeign { get; }
 
-            public InData(TimeReportingModel model, bool isForeign)
+            public InData(TimeReportingModel model, bool isForeign = false)
             {
                 Model = model ?? throw new ArgumentNullException(nameof(model));
                 IsForeign = isForeign;

@@ -106,7 +106,7 @@ namespace PelnoRio.Core.ViewModels.Settings
                     Resources["SettingsPageTitlePickDomain"],
                     Resources["SettingsPageButtonCancel"],
                     null,
-                    items: domains.ToArray()
+                    buttons: domains.ToArray()
                 );
 
                 // Choosing the cancel label returns null, which the service takes as no domain
@@ -147,7 +147,7 @@ namespace PelnoRio.Core.ViewModels.Settings
                 Resources["SettingsPageTitlePickInterval"],
                 Resources["SettingsPageButtonCancel"],
                 null,
-                items: new[]
+                buttons: new[]
                 {
                     TimeSpan.FromHours(1),
                     TimeSpan.FromHours(2),

@@ -214,7 +214,7 @@ namespace PelnoRio.Core.ViewModels.UserAuth
                 Resources["LoginPageTitlePickDomain"],
                 Resources["LoginPageButtonCancel"],
                 null,
-                items: items.ToArray()
+                buttons: items.ToArray()
             );
 
             return action;
