@@ -2,9 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging.Abstractions;
 using PelnoRio.Core.Models.API;
-using PelnoRio.Core.Services.API;
 using PelnoRio.Core.Services.UserAuth;
-using Xamarin.Essentials.Implementation;
 using Xunit;
 
 namespace PelnoRio.Tests
@@ -15,11 +13,9 @@ namespace PelnoRio.Tests
 
         private static async Task<LicenseModel> LicenseFor(string answer)
         {
-            var server = new FakeServer();
-            server.Routes[$"licenses.example/workspace/4711/{UserGuid}/Licenseinfos"] = _ => FakeServer.Json(answer);
-            var http = new HttpClientService(new JsonConverterService(), server, new DeviceInfoImplementation(), new AppInfoImplementation());
-            var service = new LicenseValidationService(new ApiService(http, new SeldenorUriBuilder()), NullLogger<LicenseValidationService>.Instance);
-            return await service.GetsLicenseAsync(new LoginResponseModel { Data = new LoginResponseModel.DataModel { AdrNr = 4711, Guid = new[] { UserGuid } } });
+            using var app = new AppHarness();
+            app.Server.Routes[$"licenses.example/workspace/4711/{UserGuid}/Licenseinfos"] = _ => FakeServer.Json(answer);
+            return await app.Resolve<ILicenseValidationService>().GetsLicenseAsync(new LoginResponseModel { Data = new LoginResponseModel.DataModel { AdrNr = 4711, Guid = new[] { UserGuid } } });
         }
 
         [Fact]

@@ -29,6 +29,7 @@ namespace PelnoRio.Core.Adapters
         Guid LastOpenedMaintenanceItem { get; set; }
         string LastOpenedMachineItem { get; set; }
         DateTime LastCredentialsCheckUtc { get; set; }
+        string ServicesBaseURL { get; set; }
 
         Guid GetWebApiClientId(string domain);
 

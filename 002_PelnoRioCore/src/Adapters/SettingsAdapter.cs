@@ -81,6 +81,11 @@ namespace PelnoRio.Core.Adapters
         /// </summary>
         private readonly static long LastCredentialsCheckUtcDefault = DateTime.MinValue.Ticks;
 
+        /// <summary>
+        /// Unset by default; kept in the persistent store only and not cleared by Flush.
+        /// </summary>
+        private const string ServicesBaseURLKey = "PelnoRio.v1.ServicesBaseURL";
+
         // Please don't change!
         private const string WebApiClientIdKey = "MySeldenor.v1.WebApiClientId";
         /// <summary>
@@ -256,6 +261,16 @@ namespace PelnoRio.Core.Adapters
             // DateTimeKind.Unspecified.
             get => Settings.ContainsKey(LastCredentialsCheckUtcKey) ? new DateTime(Settings.Get(LastCredentialsCheckUtcKey, LastCredentialsCheckUtcDefault)) : DateTime.MinValue;
             set => Settings.Set(LastCredentialsCheckUtcKey, value.Ticks);
+        }
+
+        /// <summary>
+        /// When set, its scheme, host and port replace those of the fixed auth, settings, licence
+        /// and GPS addresses.
+        /// </summary>
+        public string ServicesBaseURL
+        {
+            get => _persistentSettings.Get(ServicesBaseURLKey, null);
+            set => _persistentSettings.Set(ServicesBaseURLKey, value);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using MvvmCross;
 using Newtonsoft.Json;
+using PelnoRio.Core.Adapters;
 using PelnoRio.Core.Models.API.Tracker;
 
 namespace PelnoRio.Core.Services.API
@@ -8,9 +9,26 @@ namespace PelnoRio.Core.Services.API
     [Preserve(AllMembers = true)]
     public sealed class SeldenorUriBuilder : ISeldenorUriBuilder
     {
+        private readonly ISettingsAdapter _settingsAdapter;
+
+        public SeldenorUriBuilder(ISettingsAdapter settingsAdapter)
+        {
+            _settingsAdapter = settingsAdapter;
+        }
+
+        /// <summary>
+        /// The fixed scheme, host and port given, or those of the ServicesBaseURL setting when it
+        /// is set.
+        /// </summary>
+        private string Origin(string origin)
+        {
+            var servicesBaseUrl = _settingsAdapter.ServicesBaseURL;
+            return string.IsNullOrEmpty(servicesBaseUrl) ? origin : new Uri(servicesBaseUrl).GetLeftPart(UriPartial.Authority);
+        }
+
         public string UriForGPSWebservice(string service)
         {
-            const string gpsService = "https://gps.example/GPSWebService/Sys/rest/";
+            var gpsService = Origin("https://gps.example") + "/GPSWebService/Sys/rest/";
             return gpsService + service;
         }
 
@@ -29,13 +47,13 @@ namespace PelnoRio.Core.Services.API
             return UriForGPSWebservice("GetTrackersCurrentPositions/") + json;
         }
 
-        public string UriForLogin => "https://auth.example/authentication/login";
+        public string UriForLogin => Origin("https://auth.example") + "/authentication/login";
 
-        public string UriForPasswordReset => "https://settings.example/authentication/PWResetRequest";
+        public string UriForPasswordReset => Origin("https://settings.example") + "/authentication/PWResetRequest";
 
         public string UriForUsergroup(string kundenNr, string username, string domain, string setting)
         {
-            var url = "https://settings.example:443/Settings/Setting/";
+            var url = Origin("https://settings.example:443") + "/Settings/Setting/";
             url += "Organization:" + kundenNr + "&";
             url += "user:" + username + "&";
             url += "domain:" + domain + "&";
@@ -48,7 +66,7 @@ namespace PelnoRio.Core.Services.API
         {
             if (kundenNr == null) throw new ArgumentNullException(nameof(kundenNr));
             
-            return $"https://licenses.example/workspace/{kundenNr}/{userGuid}"
+            return $"{Origin("https://licenses.example")}/workspace/{kundenNr}/{userGuid}"
                    + "/Licenseinfos?LicRequestFilter=" + (licenseFilter ? 1 : 0);
         }
 
