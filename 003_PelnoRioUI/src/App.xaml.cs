@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
@@ -70,14 +71,14 @@ namespace PelnoRio.UI
 			}
 		}
 
-		private ISorbaDomainService _sorbaDomainService;
-		private ISorbaDomainService SorbaDomainService
+		private ISeldenorDomainService _sorbaDomainService;
+		private ISeldenorDomainService SorbaDomainService
 		{
 			get
 			{
 				if (_sorbaDomainService == null)
 				{
-					_sorbaDomainService = Mvx.IoCProvider.Resolve<ISorbaDomainService>();
+					_sorbaDomainService = Mvx.IoCProvider.Resolve<ISeldenorDomainService>();
 				}
 
 				return _sorbaDomainService;
@@ -142,6 +143,34 @@ namespace PelnoRio.UI
 
 			// Resume revalidates again but does not refresh data; refresh happens only on start.
 			await RevalidateCredentialsAsync();
+		}
+
+		/// <summary>
+		/// Yields the shown pages of type TPage: the given page (the main page by default) and,
+		/// inside it, the flyout and detail of a master/detail page, the pages on a navigation
+		/// stack and the children of a tabbed page, then the pages shown modally.
+		/// </summary>
+		IEnumerable<TPage> FindShownPages<TPage>(Page page = null)
+		{
+			var root = page ?? MainPage;
+			if (root is TPage match)
+				yield return match;
+
+			IEnumerable<Page> innerPages = root switch
+			{
+				FlyoutPage flyoutPage => new[] { flyoutPage.Flyout, flyoutPage.Detail },
+				TabbedPage tabbedPage => tabbedPage.Children,
+				_ => new Page[0]
+			};
+			var innerMatches = root is NavigationPage navigationPage
+				? FindInNavigationStack<TPage>(navigationPage)
+				: innerPages.Where(innerPage => innerPage != null).SelectMany(innerPage => FindShownPages<TPage>(innerPage));
+			foreach (var innerMatch in innerMatches)
+				yield return innerMatch;
+
+			if (page == null && root != null)
+				foreach (var modalMatch in root.Navigation.ModalStack.SelectMany(modalPage => FindShownPages<TPage>(modalPage)))
+					yield return modalMatch;
 		}
 
 		/// <summary>

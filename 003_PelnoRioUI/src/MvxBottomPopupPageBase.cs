@@ -1,15 +1,10 @@
 using Xamarin.Forms;
 
-using Rg.Plugins.Popup.Services;
-
 using MvvmCross;
 using MvvmCross.Navigation;
 
-using Sorba.ModalPopup.Core.Services;
-using Sorba.ModalPopup.Views;
-using Sorba.FormsKit;
-using Sorba.FormsKit.Resources;
-using Sorba.FormsKit.Views;
+using Seldenor.ModalPopup.Views;
+using Seldenor.FormsKit;
 
 using PelnoRio.Core.Adapters;
 using PelnoRio.Core.Models.Device;
@@ -41,7 +36,7 @@ namespace PelnoRio.UI
 		{
 			// Reads the toolbar height from app resources; the resource must exist and hold a
 			// double or construction throws.
-			_toolbarHeight = (double)Application.Current.Resources["sizeButtonIcon"];
+			_toolbarHeight = (double)Application.Current.Resources["SizeButtonIcon"];
 		}
 
 		protected override void OnSizeAllocated(double width, double height)

@@ -37,7 +37,7 @@ namespace PelnoRio.UI.ValueConverters
             // throw instead of returning empty text.
             switch ((ReportEmployeeDetailDataType)groupId)
             {
-                case ReportEmployeeDetailDataType.ProductiveHours:
+                case ReportEmployeeDetailDataType.ProfessionData:
                     return Resources["WorkingHoursReportPageLabelProductiveHours"];
 
                 case ReportEmployeeDetailDataType.Absences:

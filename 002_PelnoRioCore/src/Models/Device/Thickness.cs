@@ -8,7 +8,9 @@ namespace PelnoRio.Core.Models.Device
     [Preserve(AllMembers = true)]
     public struct Thickness<T>
     {
+        public T Left { get; set; }
         public T Top { get; set; }
+        public T Right { get; set; }
         public T Bottom { get; set; }
     }
 }

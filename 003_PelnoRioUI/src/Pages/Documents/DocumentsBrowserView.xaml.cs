@@ -3,7 +3,6 @@ using MvvmCross.Forms.Views;
 using MvvmCross.Forms.Presenters.Attributes;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
-using PelnoRio.UI.Pages.Base;
 using PelnoRio.Core.ViewModels.Documents;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.DataGrid;

@@ -23,7 +23,14 @@ namespace PelnoRio.UI.Pages.Machines
         public MachineDetailsView()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(stackLayoutDetails, MachineDetailItemTemplate);
             _googleMapUriBuilder = Mvx.IoCProvider.Resolve<GoogleStaticMapUriBuilder>();
+        }
+
+        private DataTemplate MachineDetailItemTemplate
+        {
+            // Each entry gets a fresh MachineDetailItemView; every read builds a new template.
+            get { return new DataTemplate(() => new MachineDetailItemView()); }
         }
 
         protected override void OnBindingContextChanged()

@@ -27,6 +27,19 @@ namespace PelnoRio.UI.Pages.Machines
         private double _lastWidth;
         private double _lastHeight;
 
+        /// <summary>
+        /// Depth defaults to 0 and binds two-way, so a depth set inside the view flows back to the
+        /// bound source; every change runs OnLevelDepthChanged.
+        /// </summary>
+        public static readonly BindableProperty LevelDepthProperty = BindableProperty.Create(
+            nameof(LevelDepth),
+            typeof(int),
+            typeof(MachinesListView),
+            0,
+            BindingMode.TwoWay,
+            propertyChanged: OnLevelDepthChanged
+            );
+
         public int LevelDepth
         {
             get => (int)GetValue(LevelDepthProperty);

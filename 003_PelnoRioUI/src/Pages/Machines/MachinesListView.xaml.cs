@@ -55,7 +55,7 @@ namespace PelnoRio.UI.Pages.Machines
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.End,
 				TextColor = FindResource<Color>("ColorTextPrimaryLight"),
-				FontFamily = FindResource<string>("fontAwesome5"),
+				FontFamily = (string)FindResource<OnPlatform<string>>("fontAwesome5"),
 				FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
 				Text = "\uF5E4"
 			};
@@ -146,7 +146,7 @@ namespace PelnoRio.UI.Pages.Machines
 			filterDescriptor.SetBinding(DelegateFilterDescriptor.FilterProperty, "FilterFunction");
 			listView.FilterDescriptors.Add(filterDescriptor);
 
-			listView.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+			listView.GroupHeaderTemplate = new DataTemplate(CreateGroupHeaderTemplate);
 			listView.GroupHeaderStyle = new ListViewGroupStyle
 			{
 				BackgroundColor = FindResource<Color>("ColorEffectBorderLight")
@@ -159,7 +159,7 @@ namespace PelnoRio.UI.Pages.Machines
 				BorderLocation = Location.All,
 				BorderWidth = 3
 			};
-			listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			listView.ItemTemplate = new DataTemplate(LoadDataTemplate);
 			contentGrid.Children.Add(listView);
 
 			rootLayout.Children.Add(contentGrid);
@@ -181,6 +181,148 @@ namespace PelnoRio.UI.Pages.Machines
 				return (T)value;
 			}
 			return (T)Application.Current.Resources[key];
+		}
+
+        /// <summary>
+        /// Resources on this view take precedence over application resources; a key found in
+        /// neither makes the indexer on Application.Current.Resources throw.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            return Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Builds the header for one group: indent column, arrow column, and a star column for the
+        /// title.
+        /// </summary>
+        private Grid CreateGroupHeaderTemplate()
+        {
+            var grid = new Grid { ColumnSpacing = 0 };
+
+            var levelColumn = new ColumnDefinition();
+            // The first column's width follows the group's Level through the LevelToColumnSize
+            // converter, so deeper groups are indented further.
+            levelColumn.SetBinding(ColumnDefinition.WidthProperty,
+                new Binding("Level", converter: (IValueConverter)FindResource("LevelToColumnSize")));
+            grid.ColumnDefinitions.Add(levelColumn);
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)(OnPlatform<GridLength>)FindResource("SizeColumnLeft") });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)FindResource("SizeToolbar") });
+
+            var expanderLabel = new Label
+            {
+                Text = "\uF0DA",
+                TextColor = (Color)FindResource("ColorTextPrimaryLight"),
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                FontFamily = (string)(OnPlatform<string>)FindResource("fontAwesome5"),
+                HorizontalTextAlignment = TextAlignment.Center,
+                VerticalTextAlignment = TextAlignment.Center,
+                Margin = (Thickness)(OnPlatform<Thickness>)FindResource("MarginDefaultLeft")
+            };
+            Grid.SetColumn(expanderLabel, 1);
+            // The trigger swaps the collapsed arrow glyph for the expanded one while IsExpanded is
+            // true; when it turns false the label reverts to the glyph set above.
+            var expandedTrigger = new DataTrigger(typeof(Label))
+            {
+                Binding = new Binding("IsExpanded"),
+                Value = "True"
+            };
+            expandedTrigger.Setters.Add(new Setter { Property = Label.TextProperty, Value = "\uF0D7" });
+            expanderLabel.Triggers.Add(expandedTrigger);
+            grid.Children.Add(expanderLabel);
+
+            var titleLabel = new Label
+            {
+                TextColor = (Color)FindResource("ColorPrimary"),
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                FontAttributes = FontAttributes.Bold,
+                HorizontalTextAlignment = TextAlignment.Start,
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            Grid.SetColumn(titleLabel, 2);
+            // The title binds to the whole binding context, so the header shows that object's
+            // string form.
+            titleLabel.SetBinding(Label.TextProperty, new Binding("."));
+            grid.Children.Add(titleLabel);
+
+            return grid;
+        }
+
+		private object LoadDataTemplate()
+		{
+			// A default LevelDepth gives a fixed 16-unit margin; any other value uses the
+			// SizeColumnLeft resource.
+			var levelDepthToColumnMargin = new ObjectDefaultTemplatedConverter<GridLength>
+			{
+				Default = new GridLength(16),
+				NonDefault = (GridLength)(OnPlatform<GridLength>)FindStaticResource("SizeColumnLeft")
+			};
+
+			var grid = new Grid
+			{
+				ColumnSpacing = 0,
+				Padding = new Thickness(0, 8)
+			};
+			grid.Resources = new ResourceDictionary
+			{
+				{ "LevelDepthToColumnMargin", levelDepthToColumnMargin }
+			};
+
+			var levelColumn = new ColumnDefinition();
+			// Both width bindings take LevelDepth from Root, not from the row item, while the
+			// label's AllText comes from the item.
+			levelColumn.SetBinding(ColumnDefinition.WidthProperty,
+				new Binding("LevelDepth", converter: (IValueConverter)FindStaticResource("LevelToColumnSize"), source: Root));
+			grid.ColumnDefinitions.Add(levelColumn);
+
+			var marginColumn = new ColumnDefinition();
+			marginColumn.SetBinding(ColumnDefinition.WidthProperty,
+				new Binding("LevelDepth", converter: levelDepthToColumnMargin, source: Root));
+			grid.ColumnDefinitions.Add(marginColumn);
+
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+			grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+			var label = new Label
+			{
+				LineBreakMode = LineBreakMode.TailTruncation,
+				TextColor = (Color)FindStaticResource("ColorTextPrimary"),
+				VerticalTextAlignment = TextAlignment.Center
+			};
+			// Column 2 is the star column, which fills the space left after the two depth-driven
+			// columns.
+			Grid.SetColumn(label, 2);
+			label.SetBinding(Label.TextProperty, new Binding("AllText"));
+			grid.Children.Add(label);
+
+			var templateCell = new ListViewTemplateCell
+			{
+				View = grid
+			};
+			return templateCell;
+		}
+
+		private object FindStaticResource(string key)
+		{
+			// Resources are searched from this view up through its parents, so the nearest
+			// definition of a key wins, and the application dictionary is only consulted after
+			// that. A missing key returns null, and the GridLength and Color casts would then
+			// throw.
+			for (Element element = this; element != null; element = element.Parent)
+			{
+				if (element is VisualElement visual && visual.Resources != null && visual.Resources.TryGetValue(key, out var value))
+					return value;
+			}
+
+			var application = Application.Current;
+			if (application != null && application.Resources != null && application.Resources.TryGetValue(key, out var appValue))
+				return appValue;
+
+			return null;
 		}
 	}
 }

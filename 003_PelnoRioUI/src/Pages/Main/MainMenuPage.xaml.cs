@@ -37,7 +37,7 @@ namespace PelnoRio.UI.Pages.Main
 
             if (item is MainMenuItemViewModel vm)
             {
-                ViewModel.ActivateMenuItem(vm.Type, selectFirstChild: true);
+                ViewModel.ActivateMenuItem(vm.Type, andNavigate: true);
 
                 // The panel only closes when the page's parent is a FlyoutPage; under any other
                 // parent the menu stays open.

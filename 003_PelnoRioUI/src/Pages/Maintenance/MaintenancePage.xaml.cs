@@ -120,7 +120,7 @@ namespace PelnoRio.UI.Pages.Maintenance
                 // Refreshes the existing-report state whenever the page comes back into view.
                 if (ViewModel.DetailsViewModel is { } detailsViewModel)
                 {
-                    detailsViewModel.InvalidateExistingReportCommand.Execute();
+                    detailsViewModel.InvalidateExistingReportCommand.Execute(null);
                 }
             }
         }
@@ -151,7 +151,7 @@ namespace PelnoRio.UI.Pages.Maintenance
 
                 if (ViewModel.DetailsViewModel is { } detailsViewModel)
                 {
-                    detailsViewModel.InvalidateExistingReportCommand.Execute();
+                    detailsViewModel.InvalidateExistingReportCommand.Execute(null);
                 }
             }
             else if (Device.Idiom == TargetIdiom.Phone)

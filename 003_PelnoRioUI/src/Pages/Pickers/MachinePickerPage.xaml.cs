@@ -1,4 +1,3 @@
-using PelnoRio.Core.BusinessLogic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Seldenor.ModalPopup.MvvmCross.Attributes;

@@ -3,22 +3,18 @@ using Seldenor.FormsKit;
 using PelnoRio.Core.ViewModels.Reports;
 using PelnoRio.UI.Effects;
 using PelnoRio.UI.ValueConverters;
+using PelnoRio.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PelnoRio.UI.Pages.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Preserve(AllMembers = true)]
     public partial class ServiceEditFormView : ContentView
     {
-        public ServiceEditFormView()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class ReportItemTemplate
         {
+            internal ServiceEditFormView root;
+
             internal object LoadDataTemplate()
             {
                 // This looks up a named element of the outer view, which the row templates use as
@@ -44,7 +40,7 @@ namespace PelnoRio.UI.Pages.Reports
                     Glyph = "\uF2ED",
                     Size = 18,
                     Color = GetResource<Color>("ColorTextSecondary"),
-                    FontFamily = GetResource<string>("fontAwesome5")
+                    FontFamily = (string)GetResource<OnPlatform<string>>("fontAwesome5")
                 };
 
                 var deleteItem = new SwipeItem
@@ -95,7 +91,7 @@ namespace PelnoRio.UI.Pages.Reports
                     HorizontalTextAlignment = TextAlignment.Center,
                     Text = "\uF0A9",
                     FontSize = 18,
-                    FontFamily = GetResource<string>("fontAwesome5")
+                    FontFamily = (string)GetResource<OnPlatform<string>>("fontAwesome5")
                 };
                 Grid.SetColumn(timeIcon, 0);
                 // The icon appears only when EditorMode matches one of the comma-separated names
@@ -252,5 +248,412 @@ namespace PelnoRio.UI.Pages.Reports
                 return (T)value;
             }
         }
+
+        /// <summary>
+        /// Builds the view for one employee row: a swipeable header with inventory number, name,
+        /// total hours and an add button, followed by that employee's report items. The returned
+        /// layout takes its binding context from the employee item it is created for.
+        /// </summary>
+        internal object LoadDataTemplate()
+        {
+            // Looks in this view's resources first and falls back to the application resources;
+            // the fallback indexer throws when neither holds the key, so every key used below must
+            // exist in one of them.
+            object Resource(string key) =>
+                Resources.TryGetValue(key, out var value) ? value : Application.Current.Resources[key];
+
+            // The row's own binding context is the employee, so commands and the read-only flag
+            // are fetched from the nearest ancestor whose binding context is a
+            // ServiceEditFormViewModel.
+            RelativeBindingSource ViewModelSource() =>
+                new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ServiceEditFormViewModel));
+
+            Binding NotReadOnlyBinding() =>
+                new Binding("IsReadOnly", converter: (IValueConverter)Resource("Not"), source: ViewModelSource());
+
+            // Both the absolute layout and the grid take their width from the employees stack
+            // layout through the converter, so every row gets the same width.
+            Binding CellWidthBinding() =>
+                new Binding("Width", converter: (IValueConverter)Resource("CellFitWidthConverter"), source: stackLayoutEmployees);
+
+            var employeeLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Spacing = 0
+            };
+
+            var absoluteLayout = new AbsoluteLayout();
+            absoluteLayout.SetBinding(VisualElement.WidthRequestProperty, CellWidthBinding());
+
+            var swipeView = new SwipeView();
+            swipeView.SetBinding(VisualElement.IsEnabledProperty, NotReadOnlyBinding());
+            // Proportional bounds (0, 0, 1, 1) with all flags make the swipe view fill the whole
+            // absolute layout.
+            AbsoluteLayout.SetLayoutBounds(swipeView, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(swipeView, AbsoluteLayoutFlags.All);
+
+            var deleteItem = new SwipeItem
+            {
+                BackgroundColor = (Color)Resource("ColorTextNegative"),
+                IconImageSource = new FontImageSource
+                {
+                    Glyph = "\uF2ED",
+                    Size = 18,
+                    Color = (Color)Resource("ColorTextSecondary"),
+                    FontFamily = (string)(OnPlatform<string>)Resource("fontAwesome5")
+                }
+            };
+            deleteItem.SetBinding(MenuItem.IsEnabledProperty, NotReadOnlyBinding());
+            deleteItem.SetBinding(MenuItem.CommandProperty, new Binding("DeleteEmployeeCommand", source: ViewModelSource()));
+            // Self here is the swipe item, which passes its inherited binding context, the
+            // employee, to the delete command.
+            deleteItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("BindingContext", source: RelativeBindingSource.Self));
+            swipeView.RightItems = new SwipeItems { deleteItem };
+
+            var grid = new Grid
+            {
+                ColumnSpacing = 6,
+                Padding = new Thickness(18, 0, 8, 0),
+                BackgroundColor = (Color)Resource("ColorAccentLighter"),
+                ColumnDefinitions = new OnIdiom<ColumnDefinitionCollection>
+                {
+                    Tablet = (ColumnDefinitionCollection)Resource("ColumnsTabletDataEditor"),
+                    Phone = (ColumnDefinitionCollection)Resource("ColumnsPhoneDataEditor")
+                }
+            };
+            grid.SetBinding(VisualElement.WidthRequestProperty, CellWidthBinding());
+
+            var invNoLabel = new Label
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                FontSize = (double)Resource("FontSizeDataEditor"),
+                TextColor = (Color)Resource("ColorTextPrimary")
+            };
+            Grid.SetColumn(invNoLabel, 0);
+            invNoLabel.SetBinding(Label.TextProperty, "InvNo");
+            grid.Children.Add(invNoLabel);
+
+            var nameLabel = new Label
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                FontSize = (double)Resource("FontSizeDataEditor"),
+                TextColor = (Color)Resource("ColorTextPrimary")
+            };
+            Grid.SetColumn(nameLabel, 1);
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+            grid.Children.Add(nameLabel);
+
+            // The spacer columns keep the total hours and the add button apart; their widths come
+            // from the shared column resources.
+            var firstSpacer = new BoxView();
+            Grid.SetColumn(firstSpacer, 2);
+            grid.Children.Add(firstSpacer);
+
+            var totalHoursLabel = new Label
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.End,
+                FontSize = (double)Resource("FontSizeDataEditor"),
+                TextColor = (Color)Resource("ColorTextPrimary")
+            };
+            Grid.SetColumn(totalHoursLabel, 3);
+            totalHoursLabel.SetBinding(Label.TextProperty, "TotalHours");
+            grid.Children.Add(totalHoursLabel);
+
+            var secondSpacer = new BoxView();
+            Grid.SetColumn(secondSpacer, 4);
+            grid.Children.Add(secondSpacer);
+
+            var addLabel = new ExtendedLabel
+            {
+                Text = "\uF067",
+                FontSize = 18,
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.End,
+                HeightRequest = (double)Resource("SizeButtonIconSmall"),
+                WidthRequest = (double)Resource("SizeButtonIconSmall"),
+                FontFamily = (string)(OnPlatform<string>)Resource("fontAwesome5"),
+                TextColor = (Color)Resource("ColorTextPrimaryLight")
+            };
+            Grid.SetColumn(addLabel, 5);
+            addLabel.SetBinding(VisualElement.IsEnabledProperty, NotReadOnlyBinding());
+            // Visibility follows IsEnabled, so the add button is hidden rather than greyed out
+            // while the report is read-only.
+            addLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEnabled", source: RelativeBindingSource.Self));
+            addLabel.SetBinding(ExtendedLabel.TapCommandProperty, new Binding("AddEmployeeReportDataToEmployeeCommand", source: ViewModelSource()));
+            // Passes the employee from the label's inherited binding context, so the command knows
+            // which employee receives the new report data.
+            addLabel.SetBinding(ExtendedLabel.TapCommandParameterProperty, new Binding("BindingContext", source: RelativeBindingSource.Self));
+            addLabel.Effects.Add(new TransparentSelectableEffect
+            {
+                IsBorderless = true,
+                Color = (Color)Resource("ColorEffectRipple")
+            });
+            grid.Children.Add(addLabel);
+
+            swipeView.Content = grid;
+            absoluteLayout.Children.Add(swipeView);
+            employeeLayout.Children.Add(absoluteLayout);
+
+            var reportItemsLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Spacing = 0,
+                Padding = new Thickness(0)
+            };
+            // Report items bind to the employee's ReportItems; the selector resource picks a
+            // template for each item.
+            reportItemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ReportItems");
+            BindableLayout.SetItemTemplateSelector(reportItemsLayout, (DataTemplateSelector)Resource("EmployeeReportItemDataTemplateSelector"));
+            employeeLayout.Children.Add(reportItemsLayout);
+
+            return employeeLayout;
+        }
+
+        /// <summary>
+        /// Looks in this view's own resources first, then falls back to the application dictionary;
+        /// the fallback indexer throws if the key is in neither, and the cast throws if the stored
+        /// value is not a T.
+        /// </summary>
+        private T GetResource<T>(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return (T)value;
+            return (T)Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Finds the nearest ancestor whose BindingContext is a ServiceEditFormViewModel, so a row
+        /// can reach report-level state and commands while its own context stays the material item.
+        /// </summary>
+        private static RelativeBindingSource ViewModelSource()
+        {
+            return new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ServiceEditFormViewModel));
+        }
+
+        private View CreateMaterialItemView()
+        {
+            var swipeView = new SwipeView();
+            // Disabling the swipe view while the report is read-only stops the row from being
+            // swiped open.
+            swipeView.SetBinding(IsEnabledProperty, new Binding("IsReadOnly", converter: GetResource<IValueConverter>("Not"), source: ViewModelSource()));
+            AbsoluteLayout.SetLayoutBounds(swipeView, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(swipeView, AbsoluteLayoutFlags.All);
+
+            var deleteItem = new SwipeItem();
+            // The delete item carries its own read-only check as well as the one on the swipe
+            // view.
+            deleteItem.SetBinding(MenuItem.IsEnabledProperty, new Binding("IsReadOnly", converter: GetResource<IValueConverter>("Not"), source: ViewModelSource()));
+            deleteItem.BackgroundColor = GetResource<Color>("ColorTextNegative");
+            deleteItem.SetBinding(MenuItem.CommandProperty, new Binding("DeleteMaterialCommand", source: ViewModelSource()));
+            // Self here is the swipe item, so its BindingContext is the material row the delete
+            // command should act on.
+            deleteItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("BindingContext", source: RelativeBindingSource.Self));
+            deleteItem.IconImageSource = new FontImageSource
+            {
+                Glyph = "\uF2ED",
+                Size = 18,
+                Color = GetResource<Color>("ColorTextSecondary"),
+                FontFamily = (string)GetResource<OnPlatform<string>>("fontAwesome5")
+            };
+
+            var swipeItems = new SwipeItems();
+            swipeItems.Add(deleteItem);
+            swipeView.RightItems = swipeItems;
+
+            var grid = new Grid
+            {
+                ColumnSpacing = 6,
+                Padding = new Thickness(18, 0, 8, 0)
+            };
+            // OnIdiom picks the tablet or phone column set once, from the device idiom; both keys
+            // must resolve, or GetResource throws while the row is built.
+            var columns = new OnIdiom<ColumnDefinitionCollection>
+            {
+                Tablet = GetResource<ColumnDefinitionCollection>("ColumnsTabletDataEditor"),
+                Phone = GetResource<ColumnDefinitionCollection>("ColumnsPhoneDataEditor")
+            };
+            grid.ColumnDefinitions = columns;
+
+            var invNoLabel = new Label { VerticalTextAlignment = TextAlignment.Center };
+            Grid.SetColumn(invNoLabel, 0);
+            invNoLabel.SetBinding(Label.TextProperty, "InvNo");
+            invNoLabel.FontSize = GetResource<double>("FontSizeDataEditor");
+            invNoLabel.TextColor = GetResource<Color>("ColorTextPrimary");
+            grid.Children.Add(invNoLabel);
+
+            var textLabel = new Label { VerticalTextAlignment = TextAlignment.Center };
+            Grid.SetColumn(textLabel, 1);
+            textLabel.SetBinding(Label.TextProperty, "Text");
+            textLabel.FontSize = GetResource<double>("FontSizeDataEditor");
+            textLabel.TextColor = GetResource<Color>("ColorTextPrimary");
+            grid.Children.Add(textLabel);
+
+            var unitLabel = new Label { VerticalTextAlignment = TextAlignment.Center };
+            Grid.SetColumn(unitLabel, 2);
+            unitLabel.SetBinding(Label.TextProperty, "Unit");
+            unitLabel.FontSize = GetResource<double>("FontSizeDataEditor");
+            unitLabel.TextColor = GetResource<Color>("ColorTextPrimary");
+            grid.Children.Add(unitLabel);
+
+            var valueEntry = new ExtendedEntry
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.End
+            };
+            Grid.SetColumn(valueEntry, 3);
+            // This binding has no source, so IsReadOnly is resolved on the row's own binding
+            // context, unlike the swipe bindings above, which read it from the report view model.
+            valueEntry.SetBinding(IsEnabledProperty, new Binding("IsReadOnly", converter: GetResource<IValueConverter>("Not")));
+            valueEntry.Keyboard = Keyboard.Numeric;
+            valueEntry.FontSize = GetResource<double>("FontSizeDataEditor");
+            valueEntry.SetBinding(Entry.TextProperty, "ValueStr");
+            valueEntry.Focused += Handle_EntryFocused;
+            valueEntry.Unfocused += Handle_EntryUnfocused;
+            valueEntry.Completed += Handle_EntryCompleted;
+            valueEntry.TextColor = GetResource<Color>("ColorTextPrimary");
+            valueEntry.SetValue(ExtendedEntry.HasUnderlineProperty, true);
+            valueEntry.SetValue(ExtendedEntry.ButtonProperty, ExtendedEntry.ExtendedEntryButton.None);
+            // The converter turns the item's parse-failure flag into a background colour, so a
+            // quantity that cannot be parsed is marked in place.
+            valueEntry.SetBinding(BackgroundColorProperty, new Binding("HasParsingError", converter: GetResource<IValueConverter>("ParsingFlagToColor")));
+            valueEntry.TintColor = GetResource<Color>("ColorPrimary");
+            grid.Children.Add(valueEntry);
+
+            // The price is display-only and disabled, so it takes no input.
+            var priceLabel = new Label
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.End,
+                IsEnabled = false
+            };
+            Grid.SetColumn(priceLabel, 4);
+            // The price spans columns 4 and 5, so the column definitions need at least six
+            // entries.
+            Grid.SetColumnSpan(priceLabel, 2);
+            priceLabel.SetBinding(Label.TextProperty, "Preis");
+            priceLabel.FontSize = GetResource<double>("FontSizeDataEditor");
+            priceLabel.TextColor = GetResource<Color>("ColorTextPrimaryLight");
+            grid.Children.Add(priceLabel);
+
+            swipeView.Content = grid;
+            return swipeView;
+        }
+
+		private View LoadReportItemTemplate()
+		{
+			// Each row's binding context is its report line, so read-only state and the delete
+			// command come from the nearest ancestor context of type ServiceEditFormViewModel.
+			var viewModelSource = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ServiceEditFormViewModel));
+
+			var deleteItem = new SwipeItem
+			{
+				BackgroundColor = FindResource<Color>("ColorTextNegative"),
+				IconImageSource = new FontImageSource
+				{
+					Glyph = "\uF2ED",
+					Size = 18d,
+					Color = FindResource<Color>("ColorTextSecondary"),
+					FontFamily = (string)FindResource<OnPlatform<string>>("fontAwesome5")
+				}
+			};
+			deleteItem.SetBinding(MenuItem.IsEnabledProperty, CreateNotReadOnlyBinding(viewModelSource));
+			deleteItem.SetBinding(MenuItem.CommandProperty, new Binding("DeleteReportItemDataCommand", source: viewModelSource));
+			// The parameter is the row's own item, so the delete command knows which report line
+			// to remove.
+			deleteItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("BindingContext", source: RelativeBindingSource.Self));
+
+			var grid = new Grid
+			{
+				ColumnSpacing = 6d,
+				Padding = new Thickness(18d, 0d, 8d, 0d),
+				ColumnDefinitions = new OnIdiom<ColumnDefinitionCollection>
+				{
+					Tablet = FindResource<ColumnDefinitionCollection>("ColumnsTabletDataEditor"),
+					Phone = FindResource<ColumnDefinitionCollection>("ColumnsPhoneDataEditor")
+				}
+			};
+			grid.SetBinding(VisualElement.WidthRequestProperty, CreateCellWidthBinding());
+
+			grid.Children.Add(CreateDataEditorLabel(0, "Id"));
+			grid.Children.Add(CreateDataEditorLabel(1, "Text"));
+			grid.Children.Add(CreateDataEditorLabel(2, "Unit"));
+
+			var valueEntry = new ExtendedEntry
+			{
+				VerticalTextAlignment = TextAlignment.Center,
+				HorizontalTextAlignment = TextAlignment.End,
+				Keyboard = Keyboard.Numeric,
+				FontSize = FindResource<double>("FontSizeDataEditor"),
+				TextColor = FindResource<Color>("ColorTextPrimary"),
+				TintColor = FindResource<Color>("ColorPrimary")
+			};
+			Grid.SetColumn(valueEntry, 3);
+			valueEntry.SetBinding(VisualElement.IsEnabledProperty, CreateNotReadOnlyBinding(viewModelSource));
+			valueEntry.SetBinding(Entry.TextProperty, "ValueStr");
+			// The background turns to the error color while the line's input cannot be parsed.
+			valueEntry.SetBinding(VisualElement.BackgroundColorProperty, new Binding("HasParsingError", converter: FindResource<IValueConverter>("ParsingFlagToColor")));
+			valueEntry.SetValue(ExtendedEntry.HasUnderlineProperty, true);
+			valueEntry.SetValue(ExtendedEntry.ButtonProperty, ExtendedEntry.ExtendedEntryButton.None);
+			valueEntry.Focused += Handle_EntryFocused;
+			valueEntry.Unfocused += Handle_EntryUnfocused;
+			valueEntry.Completed += Handle_EntryCompleted;
+			grid.Children.Add(valueEntry);
+
+			var swipeView = new SwipeView
+			{
+				RightItems = new SwipeItems { deleteItem },
+				Content = grid
+			};
+			// Proportional bounds of 0, 0, 1, 1 make the swipe view fill the whole absolute
+			// layout.
+			AbsoluteLayout.SetLayoutBounds(swipeView, new Rectangle(0d, 0d, 1d, 1d));
+			AbsoluteLayout.SetLayoutFlags(swipeView, AbsoluteLayoutFlags.All);
+			swipeView.SetBinding(VisualElement.WidthRequestProperty, CreateCellWidthBinding());
+			// The row is locked as a whole when the report is read-only, in addition to the delete
+			// item and the entry.
+			swipeView.SetBinding(VisualElement.IsEnabledProperty, CreateNotReadOnlyBinding(viewModelSource));
+
+			var layout = new AbsoluteLayout();
+			layout.SetBinding(VisualElement.WidthRequestProperty, CreateCellWidthBinding());
+			layout.Children.Add(swipeView);
+			return layout;
+		}
+
+		private Label CreateDataEditorLabel(int column, string path)
+		{
+			var label = new Label
+			{
+				VerticalTextAlignment = TextAlignment.Center,
+				FontSize = FindResource<double>("FontSizeDataEditor"),
+				TextColor = FindResource<Color>("ColorTextPrimary")
+			};
+			Grid.SetColumn(label, column);
+			label.SetBinding(Label.TextProperty, path);
+			return label;
+		}
+
+		private Binding CreateCellWidthBinding()
+		{
+			// All three row layers bind to the same source width, so the grid, swipe view and
+			// outer layout stay equally wide.
+			return new Binding("Width", converter: FindResource<IValueConverter>("CellFitWidthConverter"), source: stackLayoutEmployees);
+		}
+
+		private Binding CreateNotReadOnlyBinding(RelativeBindingSource viewModelSource)
+		{
+			return new Binding("IsReadOnly", converter: FindResource<IValueConverter>("Not"), source: viewModelSource);
+		}
+
+		private T FindResource<T>(string key)
+		{
+			// Local resources win over application resources, so a page can override a shared key.
+			// A key missing from both throws, and a value of another type fails the cast.
+			if (Resources != null && Resources.TryGetValue(key, out var value))
+				return (T)value;
+			return (T)Application.Current.Resources[key];
+		}
     }
 }

@@ -11,7 +11,6 @@ namespace PelnoRio.UI.Pages.Reports
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [Preserve(AllMembers = true)]
-    [XamlFilePath("Pages/Reports/ServiceEditFormView.xaml")]
     public partial class ServiceEditFormView : ContentView
     {
         #region Properties
@@ -22,9 +21,22 @@ namespace PelnoRio.UI.Pages.Reports
 
         #region Constructors
 
+        /// <summary>
+        /// Compiled layout; members are kept from linker trimming so bindings resolve.
+        /// </summary>
         public ServiceEditFormView()
         {
             InitializeComponent();
+
+            // The row templates are built in code: employees with their report items (a profession
+            // or a wage type row each), and materials.
+            Resources["EmployeeReportItemDataTemplateSelector"] = new EmployeeReportItemDataTemplateSelector
+            {
+                Profession = new DataTemplate(new ReportItemTemplate { root = this }.LoadDataTemplate),
+                WageType = new DataTemplate(LoadReportItemTemplate)
+            };
+            BindableLayout.SetItemTemplate(stackLayoutEmployees, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(stackLayoutMaterial, new DataTemplate(CreateMaterialItemView));
 
             dropEffect.Working += (sender, e) =>
             {

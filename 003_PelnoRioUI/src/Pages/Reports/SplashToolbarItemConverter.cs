@@ -3,7 +3,6 @@ using System.Globalization;
 using MvvmCross;
 using MvvmCross.ViewModels;
 using PelnoRio.Core.ViewModels;
-using PelnoRio.Core.ViewModels.Projects;
 using PelnoRio.Core.ViewModels.Reports;
 using Xamarin.Forms;
 

@@ -4,7 +4,6 @@ using MvvmCross;
 using MvvmCross.ViewModels;
 using System.Globalization;
 using PelnoRio.Core.ViewModels;
-using PelnoRio.Core.ViewModels.Projects;
 using PelnoRio.Core.ViewModels.Reports;
 
 namespace PelnoRio.UI.Pages.Reports

@@ -11,6 +11,8 @@ namespace PelnoRio.UI.Pages.Reports {
 
         private sealed partial class TimeEntryTemplate {
 
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one list row in code: a single auto-height row with a 42-unit error column,
             /// four equal star columns and 1-unit divider columns between them. Child column

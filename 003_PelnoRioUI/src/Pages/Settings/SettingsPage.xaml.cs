@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using MvvmCross.Forms.Views;
 using MvvmCross;
 using Acr.UserDialogs;
-using PelnoRio.Core.Interfaces;
 
 namespace PelnoRio.UI.Pages.Settings
 {

@@ -1,0 +1,47 @@
+// Stand-in for Rg.Plugins.Popup (not served here): the popup page base. A popup is a content page
+// shown over the current page; here it has no animation, so the end of its appearing animation is
+// signalled as soon as it appears. A tap on its background closes it unless that is turned off.
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Pages
+{
+    public class PopupPage : ContentPage
+    {
+        public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty =
+            BindableProperty.Create(nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
+
+        public static readonly BindableProperty HasSystemPaddingProperty =
+            BindableProperty.Create(nameof(HasSystemPadding), typeof(bool), typeof(PopupPage), true);
+
+        public bool CloseWhenBackgroundIsClicked
+        {
+            get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
+            set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
+        }
+
+        public bool HasSystemPadding
+        {
+            get => (bool)GetValue(HasSystemPaddingProperty);
+            set => SetValue(HasSystemPaddingProperty, value);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            OnAppearingAnimationEnd();
+        }
+
+        protected virtual void OnAppearingAnimationEnd() { }
+
+        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+
+        // Called by the platform when the area around the popup is tapped.
+        public async Task SendBackgroundClick()
+        {
+            if (OnBackgroundClicked() && Navigation.ModalStack.Contains(this))
+                await Navigation.PopModalAsync();
+        }
+    }
+}
