@@ -5,7 +5,6 @@ using FFImageLoading.Forms.Platform;
 using MvvmCross;
 using MvvmCross.Core;
 using MvvmCross.Platforms.Android.Views;
-using PelnoRio.UI.Pages.Base;
 using Acr.UserDialogs;
 using PelnoRio.Core;
 using Mindscape.Raygun4Net;
@@ -24,7 +23,7 @@ namespace PelnoRio.Droid {
 			     ResizeableActivity = true,
 			     AllowBackup = true,
 			     UsesCleartextTraffic = true)]
-		[Preserve (AllMembers = true)]
+		[MvvmCross.Preserve (AllMembers = true)]
 		public class MainApplication: MvxAndroidApplication {
 
 				void InitRaygun () {

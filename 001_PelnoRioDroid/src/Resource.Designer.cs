@@ -16,6 +16,54 @@ namespace PelnoRio.Droid {
             }
         }
         
+        public partial class Color {
+            
+            // aapt resource value: 0x7f060000
+            public const int colorPrimary = 2131099648;
+            
+            // aapt resource value: 0x7f060001
+            public const int colorPrimaryDark = 2131099649;
+            
+            // aapt resource value: 0x7f060002
+            public const int colorAccent = 2131099650;
+            
+            private Color() {
+            }
+        }
+        
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0c0000
+            public const int tabs = 2131492864;
+            
+            // aapt resource value: 0x7f0c0001
+            public const int toolbar = 2131492865;
+            
+            private Layout() {
+            }
+        }
+        
+        public partial class String {
+            
+            // aapt resource value: 0x7f100000
+            public const int app_name = 2131755008;
+            
+            private String() {
+            }
+        }
+        
+        public partial class Style {
+            
+            // aapt resource value: 0x7f110000
+            public const int AppTheme = 2131820544;
+            
+            // aapt resource value: 0x7f110001
+            public const int AppTheme_Splash = 2131820545;
+            
+            private Style() {
+            }
+        }
+        
         public class Xml {
             
             // aapt resource value: 0x7f120000

@@ -8,6 +8,8 @@ using Xamarin.Forms.Platform.Android;
 using PelnoRio.Droid.Helpers;
 using PelnoRio.UI.Views;
 
+[assembly: ExportRenderer(typeof(ExtendedLabel), typeof(PelnoRio.Droid.Renderers.ExtendedLabelRenderer))]
+
 namespace PelnoRio.Droid.Renderers
 {
     [MvvmCross.Preserve(AllMembers = true)]

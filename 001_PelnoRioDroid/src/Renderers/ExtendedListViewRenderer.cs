@@ -12,6 +12,8 @@ using PelnoRio.UI.Views;
 using Object = Java.Lang.Object;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(ListView), typeof(PelnoRio.Droid.Renderers.ExtendedListViewRenderer))]
+
 namespace PelnoRio.Droid.Renderers
 {
     [MvvmCross.Preserve(AllMembers = true)]

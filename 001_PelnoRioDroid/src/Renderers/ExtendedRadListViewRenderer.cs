@@ -12,6 +12,8 @@ using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms.Platform.Android;
 using PelnoRio.UI.Views;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedRadListView), typeof(PelnoRio.Droid.Renderers.ExtendedRadListViewRenderer))]
+
 namespace PelnoRio.Droid.Renderers
 {
     public class ExtendedRadListViewRenderer : global::Telerik.XamarinForms.DataControlsRenderer.Android.ListViewRenderer, Com.Telerik.Widget.List.RadListView.IItemClickListener

@@ -10,11 +10,12 @@ using ImageViews.Photo;
 using Java.IO;
 using Java.Nio;
 using MvvmCross;
-using PelnoRio.Core.Enums;
 using Environment = Android.OS.Environment;
 using Exception = System.Exception;
 using PelnoRio.UI.Views;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(FileView), typeof(PelnoRio.Droid.Renderers.FileViewRenderer))]
 
 namespace PelnoRio.Droid.Renderers
 {

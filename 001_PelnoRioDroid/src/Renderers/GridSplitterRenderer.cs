@@ -5,6 +5,8 @@ using Android.Views;
 using Xamarin.Forms.Platform.Android;
 using PelnoRio.UI.Views;
 
+[assembly: ExportRenderer(typeof(GridSplitter), typeof(PelnoRio.Droid.Renderers.GridSplitterRenderer))]
+
 namespace PelnoRio.Droid.Renderers
 {
     [MvvmCross.Preserve(AllMembers = true)]

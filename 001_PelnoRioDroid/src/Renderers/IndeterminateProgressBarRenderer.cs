@@ -10,6 +10,8 @@ using Seldenor.FormsKit.Android;
 using PelnoRio.UI.Views;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IndeterminateProgressBar), typeof(PelnoRio.Droid.Renderers.IndeterminateProgressBarRenderer))]
+
 namespace PelnoRio.Droid.Renderers
 {
     [MvvmCross.Preserve(AllMembers = true)]

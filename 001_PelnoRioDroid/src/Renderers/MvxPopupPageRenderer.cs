@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Rg.Plugins.Popup.Pages.PopupPage), typeof(PelnoRio.Droid.Renderers.MvxPopupPageRenderer))]
+
 namespace PelnoRio.Droid.Renderers
 {
 	using Android.App;

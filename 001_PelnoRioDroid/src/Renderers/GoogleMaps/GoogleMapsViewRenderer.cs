@@ -22,6 +22,8 @@ using PelnoRio.UI.Views.GoogleMaps;
 using Guid = System.Guid;
 using Object = Java.Lang.Object;
 
+[assembly: ExportRenderer(typeof(GoogleMapsView), typeof(PelnoRio.Droid.Renderers.GoogleMaps.GoogleMapsViewRenderer))]
+
 namespace PelnoRio.Droid.Renderers.GoogleMaps
 {
     /// <summary>
@@ -413,7 +415,7 @@ namespace PelnoRio.Droid.Renderers.GoogleMaps
                 // Any other map type leaves the current native style unchanged.
                 switch (Element.MapType)
                 {
-                    case MapType.Street:
+                    case MapType.Normal:
                         nativeMap.MapType = GoogleMap.MapTypeNormal;
                         break;
                     case MapType.Satellite:
