@@ -1,26 +1,28 @@
 // Stand-in for Seldenor.ModalPopup.MvvmCross (the maker's library, not served here): the Forms page
-// presenter that also shows [MvxModalPopupPagePresentation] pages as popups. Only its contract is
-// here so far: showing pages is not done yet, so its requests fail with NotSupportedException.
-using System;
+// presenter that also shows popup pages ([MvxModalPopupPagePresentation], or any PopupPage) on top
+// of the shown page, as modal pages; everything else it leaves to the MvvmCross.Forms presenter.
 using System.Threading.Tasks;
 using MvvmCross.Forms.Presenters;
-using MvvmCross.ViewModels;
+using MvvmCross.Forms.Presenters.Attributes;
+using Rg.Plugins.Popup.Pages;
+using Seldenor.ModalPopup.MvvmCross.Attributes;
+using Xamarin.Forms;
 
 namespace Seldenor.ModalPopup.Presenters
 {
-    public class MvxRgPopupFormsPagePresenter : IMvxFormsPagePresenter
+    public class MvxRgPopupFormsPagePresenter : MvxFormsPagePresenter
     {
-        public MvxRgPopupFormsPagePresenter(IMvxFormsViewPresenter platformPresenter) => PlatformPresenter = platformPresenter;
+        public MvxRgPopupFormsPagePresenter(IMvxFormsViewPresenter platformPresenter) : base(platformPresenter)
+        {
+        }
 
-        public IMvxFormsViewPresenter PlatformPresenter { get; set; }
+        protected override async Task<bool> ShowPage(Page page, MvxPagePresentationAttribute attribute)
+        {
+            if (!(attribute is MvxModalPopupPagePresentationAttribute) && !(page is PopupPage))
+                return await base.ShowPage(page, attribute);
 
-        public virtual Task<bool> Show(MvxViewModelRequest request)
-            => Task.FromException<bool>(new NotSupportedException($"Showing pages is not implemented yet ({request.ViewModelType?.Name})"));
-
-        public virtual Task<bool> ChangePresentation(MvxPresentationHint hint)
-            => Task.FromException<bool>(new NotSupportedException("Changing the presentation is not implemented yet"));
-
-        public virtual Task<bool> Close(IMvxViewModel viewModel)
-            => Task.FromException<bool>(new NotSupportedException("Closing pages is not implemented yet"));
+            await FormsApplication.MainPage.Navigation.PushModalAsync(page);
+            return true;
+        }
     }
 }
