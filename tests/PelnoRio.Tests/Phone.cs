@@ -4,6 +4,9 @@ using System.Linq;
 using Android.App;
 using Android.Runtime;
 using MvvmCross.Platforms.Android.Core;
+using PelnoRio.Core.Adapters;
+using PelnoRio.Core.Helpers;
+using PelnoRio.Core.Models.API;
 using PelnoRio.Droid;
 using Xamarin.Essentials.Implementation;
 using Xamarin.Forms;
@@ -22,16 +25,30 @@ namespace PelnoRio.Tests
         public string DataFolder { get; } = Directory.CreateTempSubdirectory("pelnorio").FullName;
         public FormsActivity Activity { get; private set; }
 
-        public Phone(string server = null)
+        /// <summary>
+        /// With signedIn, a session is stored first as a successful sign-in of max on DEMO at the
+        /// server would leave it, and the activity is not started, so the Forms app's start does
+        /// not revalidate it against the licence server, which refuses.
+        /// </summary>
+        public Phone(string server = null, bool signedIn = false)
         {
             Environment.SetEnvironmentVariable("HOME", DataFolder);
+            var preferences = new PreferencesImplementation();
             if (server != null)
-                new PreferencesImplementation().Set("PelnoRio.v1.ServicesBaseURL", server);
+                preferences.Set("PelnoRio.v1.ServicesBaseURL", server);
+            if (signedIn)
+            {
+                var settings = new SettingsAdapter(preferences, new InMemorySettings());
+                var answer = new LoginResponseModel { Data = new LoginResponseModel.DataModel { AdrNr = 4711, Username = "max", Prename = "Max", Name = "Muster", DblibWebSrvcURI = server, Domains = new[] { new LoginResponseModel.DomainModel { Name = "DEMO" } } } };
+                settings.SaveUserInformation("max", "Werkstatt-24", answer, answer.Data.Domains[0], new UsergroupResponseModel { Data = new UsergroupResponseModel.DataModel { ValueText = "Werkstatt" } });
+                settings.SaveLicenseInformation(new LicenseModel(true, true, true, true));
+            }
             MvxAndroidSetupSingleton.ClearSingleton();
             _instrumentation.CallApplicationOnCreate(new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
             Activity = new FormsActivity();
             _instrumentation.CallActivityOnCreate(Activity, null);
-            _instrumentation.CallActivityOnStart(Activity);
+            if (!signedIn)
+                _instrumentation.CallActivityOnStart(Activity);
             _instrumentation.CallActivityOnResume(Activity);
         }
 

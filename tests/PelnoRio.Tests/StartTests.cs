@@ -1,4 +1,5 @@
 using PelnoRio.Core.ViewModels.UserAuth;
+using PelnoRio.UI.Pages.Main;
 using PelnoRio.UI.Pages.UserAuth;
 using Xunit;
 
@@ -13,6 +14,15 @@ namespace PelnoRio.Tests
 
             var page = Assert.IsType<LoginPage>(phone.Shown);
             Assert.IsType<LoginViewModel>(page.BindingContext);
+        }
+
+        [Fact]
+        public void WithAStoredSessionTheMainPageShows()
+        {
+            using var backend = new BackendHost();
+            using var phone = new Phone(backend.Url, signedIn: true);
+
+            Assert.IsType<MainPage>(Xamarin.Forms.Application.Current.MainPage);
         }
     }
 }
