@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Android.App;
 using Android.Runtime;
 using MvvmCross.Platforms.Android.Core;
@@ -15,11 +17,15 @@ namespace PelnoRio.Tests
 {
     /// <summary>
     /// Starts the whole app as Android does (MainApplication, FormsActivity through its
-    /// lifecycle, so Setup runs), on the host stand-in, in a data folder of its own.
+    /// lifecycle, so Setup runs), on the host stand-in, in a data folder of its own. The test's
+    /// thread is the phone's main thread: work posted to it (awaits begun there, Forms'
+    /// BeginInvokeOnMainThread) runs when the phone starts and while the test waits in Until.
     /// </summary>
     public sealed class Phone : IDisposable
     {
         private readonly string _home = Environment.GetEnvironmentVariable("HOME");
+        private readonly SynchronizationContext _testContext = SynchronizationContext.Current;
+        private readonly MainLoop _mainLoop = new MainLoop();
         private readonly Instrumentation _instrumentation = new Instrumentation();
 
         public string DataFolder { get; } = Directory.CreateTempSubdirectory("pelnorio").FullName;
@@ -33,6 +39,8 @@ namespace PelnoRio.Tests
         public Phone(string server = null, bool signedIn = false)
         {
             Environment.SetEnvironmentVariable("HOME", DataFolder);
+            SynchronizationContext.SetSynchronizationContext(_mainLoop);
+            Android.App.Application.SynchronizationContext = _mainLoop;
             var preferences = new PreferencesImplementation();
             if (server != null)
                 preferences.Set("PelnoRio.v1.ServicesBaseURL", server);
@@ -50,6 +58,26 @@ namespace PelnoRio.Tests
             if (!signedIn)
                 _instrumentation.CallActivityOnStart(Activity);
             _instrumentation.CallActivityOnResume(Activity);
+            _mainLoop.RunPending();
+        }
+
+        /// <summary>
+        /// Runs the main thread's work until probe gives a value (not null, not false), for up to
+        /// ten seconds, and returns that value.
+        /// </summary>
+        public T Until<T>(Func<T> probe)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while (true)
+            {
+                _mainLoop.RunPending();
+                var value = probe();
+                if (value != null && !Equals(value, false))
+                    return value;
+                if (DateTime.UtcNow > deadline)
+                    throw new TimeoutException("The phone did not get there in ten seconds.");
+                Thread.Sleep(10);
+            }
         }
 
         /// <summary>The page on top: the last modal page, else the main page's current page.</summary>
@@ -73,8 +101,23 @@ namespace PelnoRio.Tests
 
         public void Dispose()
         {
+            Android.App.Application.SynchronizationContext = null;
+            SynchronizationContext.SetSynchronizationContext(_testContext);
             Environment.SetEnvironmentVariable("HOME", _home);
             Directory.Delete(DataFolder, true);
+        }
+
+        private sealed class MainLoop : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<(SendOrPostCallback Work, object State)> _queue = new();
+
+            public override void Post(SendOrPostCallback work, object state) => _queue.Enqueue((work, state));
+
+            public void RunPending()
+            {
+                while (_queue.TryDequeue(out var next))
+                    next.Work(next.State);
+            }
         }
     }
 }
