@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -98,6 +99,26 @@ namespace PelnoRio.Tests
                 }
             }
         }
+
+        /// <summary>The texts of the labels, fields and buttons below root, in tree order.</summary>
+        public static List<string> Texts(Element root) => Descendants(root)
+            .Select(element => element switch
+            {
+                Label label => label.Text ?? label.FormattedText?.ToString(),
+                InputView input => input.Text,
+                Button button => button.Text,
+                _ => null,
+            })
+            .Where(text => text != null)
+            .ToList();
+
+        public static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
+
+        /// <summary>The toasts shown since the last call, and the dialogs showing, topmost last.</summary>
+        public static List<string> TakeToasts() => Android.Views.WindowManager.Instance.TakeToasts().Select(toast => toast.Text).ToList();
+
+        public static IReadOnlyList<Android.App.Dialog> Dialogs => Android.Views.WindowManager.Instance.Dialogs;
 
         public void Dispose()
         {

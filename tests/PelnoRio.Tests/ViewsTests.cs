@@ -31,7 +31,7 @@ namespace PelnoRio.Tests
             var page = phone.Until(() => phone.Shown as RestorePasswordPage);
             var restore = Assert.IsType<RestorePasswordViewModel>(page.BindingContext);
             Assert.Equal("max@pelnorio.example", restore.Login);
-            Assert.Contains(restore.Login, Texts(page));
+            Assert.Contains(restore.Login, Phone.Texts(page));
         }
 
         [Fact]
@@ -41,11 +41,11 @@ namespace PelnoRio.Tests
             using var phone = new Phone(backend.Url, signedIn: true);
 
             var menuPage = phone.Until(() => ((MasterDetailPage)Application.Current.MainPage).Master as MainMenuPage);
-            var list = Descendants(menuPage).OfType<ListView>().Single();
+            var list = Phone.Descendants(menuPage).OfType<ListView>().Single();
             var header = Assert.IsType<MainMenuHeaderView>(((IListViewController)list).HeaderElement);
             var menu = Assert.IsType<MainMenuViewModel>(header.BindingContext);
             Assert.Equal("Max Muster", menu.Username);
-            Assert.Contains(menu.Username, Texts(header));
+            Assert.Contains(menu.Username, Phone.Texts(header));
         }
 
         [Fact]
@@ -60,7 +60,7 @@ namespace PelnoRio.Tests
             var view = Assert.IsType<MachineDetailsView>(phone.Until(() => phone.Shown as MachineDetailsPhonePage).Content);
             var details = Assert.IsType<MachineDetailsViewModel>(view.BindingContext);
             phone.Until(() => details.Details);
-            var texts = Texts(view);
+            var texts = Phone.Texts(view);
             Assert.Contains(details.InvNo + " - " + details.Text, texts);
             Assert.All(details.Details, row => Assert.Contains(row.Value, texts));
         }
@@ -78,8 +78,8 @@ namespace PelnoRio.Tests
 
             var view = (ReportsListView)phone.Until(() => phone.Shown as ReportsPage).Content;
             var list = Assert.IsType<ReportsListViewModel>(view.BindingContext);
-            Assert.Contains(list.Reports.Single().Activity, Texts(view));
-            Assert.Contains(list.SelectedModeName, Texts(view));
+            Assert.Contains(list.Reports.Single().Activity, Phone.Texts(view));
+            Assert.Contains(list.SelectedModeName, Phone.Texts(view));
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace PelnoRio.Tests
             var view = Assert.IsType<ServiceEditFormView>(phone.Until(() => phone.Shown as ServiceEditFormPage).Content);
             var report = Assert.IsType<ServiceEditFormViewModel>(view.BindingContext);
             Assert.Equal("Diverses", report.Activity);
-            Assert.Contains(report.Activity, Texts(view));
+            Assert.Contains(report.Activity, Phone.Texts(view));
         }
 
         private static ReportsViewModel OpenReports(Phone phone)
@@ -103,19 +103,5 @@ namespace PelnoRio.Tests
             ((MainMenuViewModel)menuPage.BindingContext).ActivateMenuItem(MainMenuItemViewModel.Types.Reports, andNavigate: true);
             return (ReportsViewModel)phone.Until(() => phone.Shown as ReportsPage).BindingContext;
         }
-
-        private static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
-
-        private static List<string> Texts(Element root) => Descendants(root)
-            .Select(element => element switch
-            {
-                Label label => label.Text ?? label.FormattedText?.ToString(),
-                InputView input => input.Text,
-                Button button => button.Text,
-                _ => null,
-            })
-            .Where(text => text != null)
-            .ToList();
     }
 }
