@@ -282,7 +282,8 @@ namespace PelnoRio.Backend
         }
 
         /// <summary>
-        /// The tree of a machine's files; every level has both "files" and "dirs".
+        /// The tree of a machine's files; every level has both "files" and "dirs". A path ending in
+        /// a backslash is an empty folder.
         /// </summary>
         private static JsonObject Folder(JsonObject d, string inr)
         {
@@ -294,7 +295,8 @@ namespace PelnoRio.Backend
                 var dir = root;
                 foreach (var part in parts.SkipLast(1))
                     dir = (dir["dirs"][part] ??= Dir()).AsObject();
-                dir["files"].AsArray().Add(parts[^1]);
+                if (parts[^1] != "")
+                    dir["files"].AsArray().Add(parts[^1]);
             }
             return root;
         }

@@ -1,10 +1,11 @@
 // Stand-in for Telerik UI for Xamarin (not served here): RadListView and its descriptors, styles,
 // cells and commands, plus the Common types the project uses. RadListView is a plain Forms view:
 // it lays out one view per item of ItemsSource that passes every filter descriptor, built from
-// ItemTemplate with the item as binding context, nested in groups by the group descriptors (a
-// header from GroupHeaderTemplate per group; tapping it collapses or expands the group). Tapping
-// an item selects it; a selection change is reported as Remove/Add of the selected item. Setting
-// IsPullToRefreshActive runs the PullToRefreshRequested commands, as the pull gesture does.
+// ItemTemplate with the item as binding context, nested in groups by the group descriptors, in
+// key order (a header from GroupHeaderTemplate per group; tapping it collapses or expands the
+// group). Tapping an item selects it; a selection change is reported as Remove/Add of the
+// selected item. Setting IsPullToRefreshActive runs the PullToRefreshRequested commands, as the
+// pull gesture does.
 // Descriptors and commands take the list's binding context, so their bindings work.
 using System.Collections;
 using System.Collections.Generic;
@@ -245,7 +246,7 @@ namespace Telerik.XamarinForms.DataControls
                     AddRow(ItemTemplate, item, () => { if (SelectionGesture == SelectionGesture.Tap) SelectedItem = item; });
                 return;
             }
-            foreach (var group in items.GroupBy(GroupDescriptors[level].GetKey))
+            foreach (var group in items.GroupBy(GroupDescriptors[level].GetKey).OrderBy(g => g.Key))
             {
                 var groupPath = path + "/" + group.Key;
                 var expanded = !_collapsedGroups.Contains(groupPath);

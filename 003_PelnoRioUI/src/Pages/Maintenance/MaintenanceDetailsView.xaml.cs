@@ -426,7 +426,7 @@ namespace PelnoRio.UI.Pages.Maintenance
                 Margin = scrollViewMargins
             };
             maintenanceHistory.SetBinding(BindableObject.BindingContextProperty, "HistoryViewModel");
-            maintenanceHistory.SetBinding(VisualElement.IsVisibleProperty, new Binding("HistoryViewModel", converter: enumerableToVisibility));
+            maintenanceHistory.SetBinding(VisualElement.IsVisibleProperty, new Binding(".", converter: enumerableToVisibility));
             detailsStack.Children.Add(maintenanceHistory);
 
             // GPS location
