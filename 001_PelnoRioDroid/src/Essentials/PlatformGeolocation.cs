@@ -38,7 +38,8 @@ namespace PelnoRio.Droid.Essentials
             {
                 var timeout = request.Timeout > TimeSpan.Zero ? request.Timeout : Timeout.InfiniteTimeSpan;
                 var done = await Task.WhenAny(listener.Fix.Task, Task.Delay(timeout, cancelToken));
-                cancelToken.ThrowIfCancellationRequested();
+                if (cancelToken.IsCancellationRequested)
+                    throw new TaskCanceledException();
                 if (done != listener.Fix.Task)
                     return null;
                 var fix = listener.Fix.Task.Result;

@@ -128,6 +128,11 @@ namespace PelnoRio.Core.ViewModels.Pickers
             VirtualKeyboardAdapter = virtualKeyboardAdapter;
         }
 
+        public override Task PostInitialize()
+        {
+            return ReloadAsync(false);
+        }
+
         /// <summary>
         /// Each segment keeps its own list, so a forced refresh reloads only the segment on screen.
         /// </summary>

@@ -504,9 +504,8 @@ namespace PelnoRio.UI.Pages.Reports
                 HorizontalTextAlignment = TextAlignment.End
             };
             Grid.SetColumn(valueEntry, 3);
-            // This binding has no source, so IsReadOnly is resolved on the row's own binding
-            // context, unlike the swipe bindings above, which read it from the report view model.
-            valueEntry.SetBinding(IsEnabledProperty, new Binding("IsReadOnly", converter: GetResource<IValueConverter>("Not")));
+            // Like the swipe bindings above, IsReadOnly is read from the report view model.
+            valueEntry.SetBinding(IsEnabledProperty, new Binding("IsReadOnly", converter: GetResource<IValueConverter>("Not"), source: ViewModelSource()));
             valueEntry.Keyboard = Keyboard.Numeric;
             valueEntry.FontSize = GetResource<double>("FontSizeDataEditor");
             valueEntry.SetBinding(Entry.TextProperty, "ValueStr");
