@@ -175,6 +175,10 @@ namespace Android.App
     // What Android's system does to an application and its activities, for the host to call.
     public class Instrumentation
     {
+        // The user turns a permission on or off in the app's settings (UiAutomation's grant and revoke).
+        public void GrantRuntimePermission(string permission) => PackageManager.SetPermission(permission, Permission.Granted);
+        public void RevokeRuntimePermission(string permission) => PackageManager.SetPermission(permission, Permission.Denied);
+
         public void CallApplicationOnCreate(Application app) => app.OnCreate();
         public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
         public void CallActivityOnStart(Activity activity) => activity.PerformStart();
@@ -187,8 +191,11 @@ namespace Android.App
         public void CallActivityOnActivityResult(Activity activity, int requestCode, Result resultCode, Intent data)
             => activity.PerformActivityResult(requestCode, resultCode, data);
 
+        // The user's answer to a permission request: the system keeps it, then tells the activity.
         public void CallActivityOnRequestPermissionsResult(Activity activity, int requestCode, string[] permissions, Permission[] grantResults)
         {
+            for (var i = 0; i < permissions.Length; i++)
+                PackageManager.SetPermission(permissions[i], grantResults[i]);
             activity.PendingPermissionRequests.Remove(requestCode);
             activity.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
@@ -219,6 +226,29 @@ namespace Android.App
         public string Icon { get; set; }
         public string RoundIcon { get; set; }
         public bool ResizeableActivity { get; set; }
+    }
+
+    // The system's activity manager: the other apps' activities the app started, in order, until
+    // the host takes them (the host plays those apps).
+    public class ActivityManager : Java.Lang.Object
+    {
+        private readonly List<Intent> _started = new List<Intent>();
+
+        internal void Started(Intent intent)
+        {
+            lock (_started)
+                _started.Add(intent);
+        }
+
+        public IReadOnlyList<Intent> TakeStarted()
+        {
+            lock (_started)
+            {
+                var started = _started.ToList();
+                _started.Clear();
+                return started;
+            }
+        }
     }
 
     public class NotificationChannel : Java.Lang.Object
@@ -282,6 +312,7 @@ namespace Android.Content
         public const string ClipboardService = "clipboard";
         public const string NotificationService = "notification";
         public const string LocationService = "location";
+        public const string ActivityService = "activity";
 
         // One phone: the system services are shared by every context.
         private static readonly Dictionary<string, Java.Lang.Object> s_services = new Dictionary<string, Java.Lang.Object>
@@ -290,6 +321,7 @@ namespace Android.Content
             [ClipboardService] = new ClipboardManager(),
             [NotificationService] = new App.NotificationManager(),
             [LocationService] = new Locations.LocationManager(),
+            [ActivityService] = new App.ActivityManager(),
         };
 
         protected Context() { }
@@ -303,11 +335,14 @@ namespace Android.Content
 
         public Java.Lang.Object GetSystemService(string name) => s_services.TryGetValue(name, out var service) ? service : null;
 
-        // Hands the intent to the activity that handles it; none is installed besides the app.
+        public Permission CheckSelfPermission(string permission) => PackageManager.CheckPermission(permission, PackageName);
+
+        // Hands the intent to the other app's activity that takes it; the activity manager keeps it.
         public virtual void StartActivity(Intent intent)
         {
             if (intent.ResolveActivity(PackageManager) == null)
                 throw new ActivityNotFoundException($"No Activity found to handle {intent}");
+            ((App.ActivityManager)GetSystemService(ActivityService)).Started(intent);
         }
     }
 
@@ -322,11 +357,23 @@ namespace Android.Content
         public ActivityNotFoundException(string message) : base(message) { }
     }
 
-    // Content is read from files (file:// uris); no content provider is installed here.
+    // Content is read from files: file:// uris, and the content:// uris of the app's file providers
+    // (AndroidX.Core.Content.FileProvider); no other content provider is installed here.
     public class ContentResolver : Java.Lang.Object
     {
-        public Stream OpenInputStream(Android.Net.Uri uri)
-            => uri.Scheme == "file" ? File.OpenRead(uri.Path) : throw new FileNotFoundException($"No content provider: {uri}");
+        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(FilePath(uri));
+
+        public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(FilePath(uri));
+
+        // The type a provider gives its content: from the file's extension, as FileProvider does.
+        public static string GetType(Android.Net.Uri uri) => Path.GetExtension(uri.Path)?.ToLowerInvariant() switch
+        {
+            ".jpg" or ".jpeg" => "image/jpeg", ".png" => "image/png", ".pdf" => "application/pdf", ".txt" => "text/plain",
+            _ => "application/octet-stream",
+        };
+
+        private static string FilePath(Android.Net.Uri uri) => uri.Scheme == "file" ? uri.Path
+            : AndroidX.Core.Content.FileProvider.GetFileForUri(uri) ?? throw new FileNotFoundException($"No content provider: {uri}");
 
         public Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
     }
@@ -380,6 +427,33 @@ namespace Android.Content
 
     [Flags]
     public enum ActivityFlags { GrantReadUriPermission = 1, NewTask = 0x10000000 }
+
+    // What an activity takes: its action, data schemes and types ("image/*"), and the categories
+    // an intent may ask for; matched as Android does for an activity started by an intent.
+    public class IntentFilter : Java.Lang.Object
+    {
+        private readonly string[] _schemes, _types;
+
+        public IntentFilter(string action, string schemes = null, string types = null, string category = null)
+        {
+            Action = action;
+            _schemes = schemes?.Split(' ') ?? Array.Empty<string>();
+            _types = types?.Split(' ') ?? Array.Empty<string>();
+            Category = category;
+        }
+
+        public string Action { get; }
+        public string Category { get; }
+
+        public bool Matches(Intent intent, string type)
+        {
+            var scheme = intent.Data?.Scheme;
+            var schemeOk = _schemes.Length > 0 ? _schemes.Contains(scheme) : scheme == null || (_types.Length > 0 && (scheme == "content" || scheme == "file"));
+            var typeOk = type == null ? _types.Length == 0
+                : _types.Any(t => t == "*/*" || t == type || (t.EndsWith("/*") && type.StartsWith(t.Substring(0, t.Length - 1))));
+            return intent.Action == Action && schemeOk && typeOk && intent.Categories.All(c => c == Category);
+        }
+    }
 
     public class ClipData : Java.Lang.Object
     {
@@ -489,8 +563,8 @@ namespace Android.Content.PM
         public long LongVersionCode { get; internal set; }
     }
 
-    // The app's package as its AndroidManifest.xml (next to the program) declares it; the intents
-    // the app sends are for other apps, and none is installed besides it.
+    // The app's package as its AndroidManifest.xml (next to the program) declares it, with its
+    // permissions; the intents the app sends are for the other apps installed.
     public class PackageManager : Java.Lang.Object
     {
         private const string AndroidNs = "http://schemas.android.com/apk/res/android";
@@ -529,6 +603,47 @@ namespace Android.Content.PM
             LongVersionCode = long.TryParse(Attribute(_manifest.Root, "versionCode"), out var code) ? code : 0,
         };
 
-        public ComponentName ResolveActivity(Intent intent) => null;
+        // The activity of another app that takes the intent (the first whose filter matches), if any.
+        public ComponentName ResolveActivity(Intent intent)
+        {
+            var type = intent.Type ?? (intent.Data?.Scheme == "content" ? ContentResolver.GetType(intent.Data) : null);
+            lock (InstalledActivities)
+                return InstalledActivities.FirstOrDefault(a => a.Filter.Matches(intent, type)).Activity;
+        }
+
+        // The other apps' activities on this phone, each with the intents it takes (a stock phone's
+        // system apps); the host installs or removes some to play another phone.
+        public static IList<(ComponentName Activity, IntentFilter Filter)> InstalledActivities { get; } = new List<(ComponentName, IntentFilter)>
+        {
+            (new ComponentName("android", "com.android.internal.app.ChooserActivity"), new IntentFilter(Intent.ActionChooser)),
+            (new ComponentName("com.android.documentsui", "com.android.documentsui.picker.PickActivity"), new IntentFilter(Intent.ActionGetContent, types: "*/*", category: Intent.CategoryOpenable)),
+            (new ComponentName("com.android.camera", "com.android.camera.CaptureActivity"), new IntentFilter(Provider.MediaStore.ActionImageCapture)),
+            (new ComponentName("com.android.dialer", "com.android.dialer.DialtactsActivity"), new IntentFilter(Intent.ActionDial, schemes: "tel")),
+            (new ComponentName("com.android.chrome", "com.google.android.apps.chrome.Main"), new IntentFilter(Intent.ActionView, schemes: "http https")),
+            (new ComponentName("com.google.android.apps.maps", "com.google.android.maps.MapsActivity"), new IntentFilter(Intent.ActionView, schemes: "geo")),
+            (new ComponentName("com.google.android.apps.photos", "com.google.android.apps.photos.viewer.ViewerActivity"), new IntentFilter(Intent.ActionView, types: "image/* video/*")),
+            (new ComponentName("com.google.android.apps.docs", "com.google.android.apps.viewer.PdfViewerActivity"), new IntentFilter(Intent.ActionView, types: "application/pdf")),
+            (new ComponentName("com.google.android.gm", "com.google.android.gm.ComposeActivityGmailExternal"), new IntentFilter(Intent.ActionSend, types: "*/*")),
+        };
+
+        // Runtime permissions: those the manifest asks for are granted at install (as adb install -g
+        // does), and change with the user's answers and the host's grants and revokes.
+        private static readonly HashSet<string> s_revoked = new HashSet<string>();
+
+        public Permission CheckPermission(string permName, string pkgName)
+        {
+            lock (s_revoked)
+                return !s_revoked.Contains(permName) && _manifest.Root.Elements("uses-permission").Any(e => Attribute(e, "name") == permName)
+                    ? Permission.Granted : Permission.Denied;
+        }
+
+        internal static void SetPermission(string permName, Permission state)
+        {
+            lock (s_revoked)
+                if (state == Permission.Granted)
+                    s_revoked.Remove(permName);
+                else
+                    s_revoked.Add(permName);
+        }
     }
 }

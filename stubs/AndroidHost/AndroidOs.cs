@@ -214,6 +214,12 @@ namespace Android.Locations
 namespace Android.Media { internal static class NamespaceMarker { } }
 namespace Android.Provider
 {
+    public static class MediaStore
+    {
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
+    }
+
     public static class OpenableColumns
     {
         public const string DisplayName = "_display_name";

@@ -148,6 +148,13 @@ namespace AndroidX.Core.Content
                 throw new ArgumentException($"Couldn't find meta-data for provider with authority {authority}");
             return Android.Net.Uri.Parse($"content://{authority}/root{file.Path}");
         }
+
+        // The file behind a uri GetUriForFile gave (what the provider opens), else null.
+        internal static string GetFileForUri(Android.Net.Uri uri)
+        {
+            var path = uri.Scheme == "content" ? uri.Path : null;
+            return path != null && path.StartsWith("/root/") ? path.Substring("/root".Length) : null;
+        }
     }
 }
 
@@ -159,7 +166,7 @@ namespace AndroidX.Browser.CustomTabs
 
         public int ToolbarColor { get; }
 
-        // Opens the url in the browser; on this phone none is installed, so StartActivity throws.
+        // Opens the url in the browser (StartActivity throws when none is installed).
         public void LaunchUrl(Context context, Android.Net.Uri url) => context.StartActivity(new Intent(Intent.ActionView, url));
 
         public class Builder : Java.Lang.Object

@@ -1,8 +1,8 @@
 // Stand-in for the phone. Starts PelnoRio as Android does (MainApplication and its OnCreate, then
 // FormsActivity's OnCreate, OnStart and OnResume) with the app's main-thread work on one thread,
-// prints the shown page as text (title, toolbar, labels, fields, buttons, list rows, and the
-// dialogs, toasts and loading messages on the window service) and takes one action a line from
-// standard input: tap TEXT, type FIELD TEXT, pick OPTION, back, quit.
+// prints the shown page as text (title, toolbar, labels, fields, buttons, list rows, the dialogs,
+// toasts and loading messages on the window service, and the intents handed to other apps) and
+// takes one action a line from standard input: tap TEXT, type FIELD TEXT, pick OPTION, back, quit.
 //   dotnet run --project stubs/Device -- --data DIR [--server URL]
 // --data is the app's data folder (HOME: the Personal folder holds its preferences and database);
 // --server writes the preference that points the app's fixed addresses at that server.
@@ -155,6 +155,8 @@ namespace PelnoRio.Phone
                     text.AppendLine(line.Text);
             foreach (var toast in WindowManager.Instance.TakeToasts())
                 text.AppendLine("toast: " + toast.Text);
+            foreach (var intent in ((Android.App.ActivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ActivityService)).TakeStarted())
+                text.AppendLine("opened in another app: " + intent);
             return text.AppendLine().ToString();
         }
 

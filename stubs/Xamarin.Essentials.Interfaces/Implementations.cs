@@ -66,16 +66,20 @@ namespace Xamarin.Essentials.Implementation
     }
 
     /// <summary>
-    /// A desktop host has no runtime permission prompts: the process may use whatever the OS lets it,
-    /// so every permission is reported as granted.
+    /// Checks or requests (the bool) a permission through the platform's Platform, which the host
+    /// sets when it has runtime permissions (the Android host's Platform.Init). A desktop host has
+    /// no runtime permission prompts: the process may use whatever the OS lets it, so there every
+    /// permission is reported as granted.
     /// </summary>
     public class PermissionsImplementation : IPermissions
     {
+        public static Func<Permissions.BasePermission, bool, Task<PermissionStatus>> Platform { get; set; }
+
         public Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : Permissions.BasePermission, new()
-            => Task.FromResult(PermissionStatus.Granted);
+            => Platform?.Invoke(new TPermission(), false) ?? Task.FromResult(PermissionStatus.Granted);
 
         public Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : Permissions.BasePermission, new()
-            => Task.FromResult(PermissionStatus.Granted);
+            => Platform?.Invoke(new TPermission(), true) ?? Task.FromResult(PermissionStatus.Granted);
     }
 
     /// <summary>This host has no geocoder; asking for an address fails as on a platform without one.</summary>
@@ -146,9 +150,14 @@ namespace Xamarin.Essentials.Implementation
         public string BuildString => _assembly.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version ?? Version.ToString();
     }
 
-    /// <summary>This device has no camera, so a capture always ends as cancelled (null).</summary>
+    /// <summary>
+    /// Captures with the platform's camera, which the host sets when it has one (the Android host's
+    /// Platform.Init); without one a capture always ends as cancelled (null).
+    /// </summary>
     public class MediaPickerImplementation : IMediaPicker
     {
-        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Func<MediaPickerOptions, Task<FileResult>> Platform { get; set; }
+
+        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Platform?.Invoke(options) ?? Task.FromResult<FileResult>(null);
     }
 }

@@ -9,7 +9,7 @@ using PelnoRio.Core.Models;
 namespace PelnoRio.Droid.Models
 {
     /// <summary>
-    /// Name and stream are both taken from the Essentials FileResult, so this model adds only a
+    /// Name and file are both taken from the Essentials FileResult, so this model adds only a
     /// null check.
     /// </summary>
     [MvvmCross.Preserve(AllMembers = true)]
@@ -26,7 +26,9 @@ namespace PelnoRio.Droid.Models
 
         public Task<Stream> OpenAsync()
         {
-            return _mediaFile.OpenReadAsync();
+            // The captured photo is a file; Essentials' OpenReadAsync is platform code, which the
+            // Essentials this builds against does not have.
+            return Task.FromResult<Stream>(File.OpenRead(_mediaFile.FullPath));
         }
     }
 }
