@@ -120,12 +120,29 @@ namespace PelnoRio.Tests
 
         public static IReadOnlyList<Android.App.Dialog> Dialogs => Android.Views.WindowManager.Instance.Dialogs;
 
+        /// <summary>
+        /// Dialogs left open are dismissed, so the next phone starts without them; files still
+        /// being written by the app's background work may keep the folder a moment longer.
+        /// </summary>
         public void Dispose()
         {
+            foreach (var dialog in Dialogs)
+                dialog.Dismiss();
             Android.App.Application.SynchronizationContext = null;
             SynchronizationContext.SetSynchronizationContext(_testContext);
             Environment.SetEnvironmentVariable("HOME", _home);
-            Directory.Delete(DataFolder, true);
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    Directory.Delete(DataFolder, true);
+                    return;
+                }
+                catch (IOException) when (attempt < 20)
+                {
+                    Thread.Sleep(50);
+                }
+            }
         }
 
         private sealed class MainLoop : SynchronizationContext
