@@ -164,6 +164,37 @@ namespace Android.Locations
         void OnLocationChanged(Location location);
     }
 
+    // The phone's geocoder. This host has no map data: it knows the addresses the host gives it
+    // (AddTestAddress, as a test provider is given its fixes) and answers those within 5 km of a
+    // point, nearest first.
+    public class Geocoder
+    {
+        private static readonly List<Address> s_addresses = new List<Address>();
+
+        public static void AddTestAddress(Address address)
+        {
+            lock (s_addresses)
+                s_addresses.Add(address);
+        }
+
+        public static IList<Address> GetFromLocation(double latitude, double longitude, int maxResults)
+        {
+            lock (s_addresses)
+                return s_addresses
+                    .Select(a => (Address: a, Km: Xamarin.Essentials.Location.CalculateDistance(latitude, longitude, a.Latitude, a.Longitude, Xamarin.Essentials.DistanceUnits.Kilometers)))
+                    .Where(a => a.Km <= 5).OrderBy(a => a.Km).Take(maxResults).Select(a => a.Address).ToList();
+        }
+    }
+
+    public class Address : Java.Lang.Object
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public string PostalCode { get; set; }
+        public string Locality { get; set; }
+        public string CountryName { get; set; }
+    }
+
     // The location service. This host has no receiver: it knows only the providers and fixes a
     // test (the host) adds, as Android's mock locations do.
     public class LocationManager : Java.Lang.Object

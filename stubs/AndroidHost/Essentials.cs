@@ -37,6 +37,8 @@ namespace Xamarin.Essentials
             application.RegisterActivityLifecycleCallbacks(s_callbacks);
             PermissionsImplementation.Platform = (permission, request) => request ? RequestAsync(permission) : Task.FromResult(Status(permission));
             MediaPickerImplementation.Platform = CapturePhotoAsync;
+            GeocodingImplementation.Platform = location => Task.FromResult(global::Android.Locations.Geocoder.GetFromLocation(location.Latitude, location.Longitude, 5)
+                .Select(a => new Placemark { Location = new Location(a.Latitude, a.Longitude), PostalCode = a.PostalCode, Locality = a.Locality, CountryName = a.CountryName }));
         }
 
         // The Android permissions behind an Essentials permission (storage needs none from API 33).

@@ -82,14 +82,21 @@ namespace Xamarin.Essentials.Implementation
             => Platform?.Invoke(new TPermission(), true) ?? Task.FromResult(PermissionStatus.Granted);
     }
 
-    /// <summary>This host has no geocoder; asking for an address fails as on a platform without one.</summary>
+    /// <summary>
+    /// Asks the platform's geocoder, which the platform sets; without one, asking for an address
+    /// fails as on a platform without a geocoder.
+    /// </summary>
     public class GeocodingImplementation : IGeocoding
     {
+        public static Func<Location, Task<IEnumerable<Placemark>>> Platform { get; set; }
+
         public Task<IEnumerable<Placemark>> GetPlacemarksAsync(Location location)
         {
             if (location == null)
                 throw new ArgumentNullException(nameof(location));
-            throw new FeatureNotSupportedException("No geocoder is available on this device.");
+            if (Platform == null)
+                throw new FeatureNotSupportedException("No geocoder is available on this device.");
+            return Platform(location);
         }
     }
 

@@ -179,24 +179,24 @@ namespace PelnoRio.Tests
         }
 
         [Fact]
-        public void ThePlaceIsTypedOrLocatedAndARefusedPermissionOrMissingGeocoderGivesTheAppsMessage()
+        public void ThePlaceIsLocatedAndACancelOrARefusedPermissionKeepsIt()
         {
             using var backend = new BackendHost();
             using var phone = new Phone(backend.Url, signedIn: true);
             var form = NewReport(phone);
-            form.Place = "8001 Zürich";
             var locations = (Android.Locations.LocationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.LocationService);
             locations.AddTestProvider(Android.Locations.LocationManager.GpsProvider);
+            Android.Locations.Geocoder.AddTestAddress(new Android.Locations.Address { Latitude = 47.372, Longitude = 8.542, PostalCode = "8001", Locality = "Zürich" });
             Phone.TakeToasts();
 
             form.LocalePlaceCommand.Execute(null);
             phone.Until(() => Phone.Dialogs.OfType<Android.App.ProgressDialog>().Any());
-            var toast = phone.Until(() =>
+            phone.Until(() =>
             {
                 locations.SetTestProviderLocation(Android.Locations.LocationManager.GpsProvider, new Android.Locations.Location("gps") { Latitude = 47.37, Longitude = 8.54 });
-                return Phone.TakeToasts().SingleOrDefault();
+                return form.Place;
             });
-            Assert.Equal("Cannot locate address. Error = No geocoder is available on this device.", toast);
+            Assert.Equal("8001 Zürich", form.Place);
             phone.Until(() => form.LocalePlaceCommand.CanExecute(null));
             form.LocalePlaceCommand.Execute(null);
             phone.Until(() => Phone.Dialogs.OfType<Android.App.ProgressDialog>().Any());
