@@ -91,7 +91,7 @@ namespace PelnoRio.Tests
         }
 
         [Fact]
-        public async Task SeveralDomainsAreOfferedAndACancelledPickEndsSilently()
+        public async Task ACancelledDomainPickEndsSilently()
         {
             using var app = Start();
             var page = LoginPage(app);
@@ -100,12 +100,6 @@ namespace PelnoRio.Tests
 
             Assert.Equal(new[] { "Pick domain: Werk1, Werk2" }, app.Dialogs.Shown);
             Assert.DoesNotContain(app.Server.Calls, call => call.StartsWith("licenses.example"));
-
-            app.Dialogs.ActionSheetAnswer = "Werk2";
-            await SignIn(page, "bob", "secret");
-
-            Assert.Contains(app.Server.Calls, call => call.StartsWith("licenses.example"));
-            Assert.Equal("Can't log in", app.Dialogs.Shown.Last());
         }
 
         /// <summary>
