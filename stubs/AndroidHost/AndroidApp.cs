@@ -42,12 +42,6 @@ namespace Android.App
                 _callbacks.Add(callback);
         }
 
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
-        {
-            lock (_callbacks)
-                _callbacks.Remove(callback);
-        }
-
         internal void Dispatch(Action<IActivityLifecycleCallbacks> call)
         {
             IActivityLifecycleCallbacks[] callbacks;
@@ -276,18 +270,10 @@ namespace Android.App
     {
         private readonly Dictionary<string, NotificationChannel> _channels = new Dictionary<string, NotificationChannel>();
 
-        public IList<NotificationChannel> NotificationChannels { get { lock (_channels) return _channels.Values.ToList(); } }
-
         public void CreateNotificationChannel(NotificationChannel channel)
         {
             lock (_channels)
                 _channels[channel.Id] = channel;
-        }
-
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (_channels)
-                return _channels.TryGetValue(channelId, out var channel) ? channel : null;
         }
     }
 }
@@ -471,7 +457,6 @@ namespace Android.Content
         public void AddItem(Item item) => _items.Add(item);
 
         public static ClipData NewPlainText(string label, string text) => new ClipData(label, new Item(text));
-        public static ClipData NewRawUri(string label, Android.Net.Uri uri) => new ClipData(label, new Item(uri));
 
         public class Item : Java.Lang.Object
         {
@@ -487,7 +472,6 @@ namespace Android.Content
     public class ClipboardManager : Java.Lang.Object
     {
         public ClipData PrimaryClip { get; set; }
-        public bool HasPrimaryClip => PrimaryClip != null;
     }
 
     public class ComponentName : Java.Lang.Object

@@ -32,16 +32,14 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => _values.ContainsKey(key);
         public void Put(string key, object value) => _values[key] = value;
-        public void PutString(string key, string value) => _values[key] = value;
         public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;
         public Java.Lang.Object Get(string key) => _values.TryGetValue(key, out var v) ? v as Java.Lang.Object : null;
         public object GetValue(string key) => _values.TryGetValue(key, out var v) ? v : null;
-        public ICollection<string> KeySet() => _values.Keys;
     }
 
+    // Named by a using alias in 001; none of its members is called.
     public static class Environment
     {
-        public static string DirectoryDownloads => "Download";
     }
 }
 
@@ -84,8 +82,6 @@ namespace Android.Util
     }
 
     public interface IAttributeSet : Android.Runtime.IJavaObject { }
-
-    public enum LogPriority { Verbose = 2, Debug = 3, Info = 4, Warn = 5, Error = 6, Assert = 7 }
 }
 
 namespace Android.Content.Res

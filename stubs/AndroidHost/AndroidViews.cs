@@ -199,12 +199,6 @@ namespace Android.Views
             RequestLayout();
         }
 
-        public void RemoveAllViews()
-        {
-            foreach (var child in _children.ToList())
-                RemoveView(child);
-        }
-
         protected abstract override void OnLayout(bool changed, int l, int t, int r, int b);
 
         public virtual void ChildDrawableStateChanged(View child) { }
@@ -228,9 +222,6 @@ namespace Android.Views
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1;
-            public const int WrapContent = -2;
-
             public LayoutParams(int width, int height)
             {
                 Width = width;

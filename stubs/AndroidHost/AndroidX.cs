@@ -25,7 +25,6 @@ namespace AndroidX.Fragment.App
 
         internal FragmentManager(FragmentActivity activity) => _activity = activity;
 
-        public Fragment FindFragmentByTag(string tag) => tag != null && _fragments.TryGetValue(tag, out var f) ? f : null;
         internal void Add(Fragment fragment, string tag)
         {
             fragment.Activity = _activity;
@@ -73,7 +72,6 @@ namespace AndroidX.AppCompat.App
     {
         public const int ModeNightFollowSystem = -1;
         public const int ModeNightNo = 1;
-        public const int ModeNightYes = 2;
 
         public int LocalNightMode { get; private set; } = ModeNightFollowSystem;
 

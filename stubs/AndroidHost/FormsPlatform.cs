@@ -509,7 +509,6 @@ namespace Xamarin.Forms.Platform.Android
     public static class ContextExtensions
     {
         public static double FromPixels(this Context context, double pixels) => pixels / context.Resources.DisplayMetrics.Density;
-        public static float ToPixels(this Context context, double dp) => (float)(dp * context.Resources.DisplayMetrics.Density);
     }
 
     public static class ColorExtensions

@@ -38,7 +38,7 @@ namespace Android.Gms.Maps
 
     public class GoogleMap : Java.Lang.Object
     {
-        public const int MapTypeNone = 0, MapTypeNormal = 1, MapTypeSatellite = 2, MapTypeTerrain = 3, MapTypeHybrid = 4;
+        public const int MapTypeNormal = 1, MapTypeSatellite = 2, MapTypeTerrain = 3, MapTypeHybrid = 4;
 
         private readonly List<Marker> _markers = new List<Marker>();
         private IOnCameraIdleListener _idle;
@@ -112,7 +112,6 @@ namespace Android.Gms.Maps
         }
 
         public void PerformInfoWindowClick(Marker marker) => _infoWindowClick?.OnInfoWindowClick(marker);
-        public void PerformPolygonClick(Polygon polygon) => _polygonClick?.OnPolygonClick(polygon);
 
         public interface IOnPolygonClickListener : Android.Runtime.IJavaObject { void OnPolygonClick(Polygon polygon); }
         public interface IOnInfoWindowClickListener : Android.Runtime.IJavaObject { void OnInfoWindowClick(Marker marker); }
@@ -210,7 +209,6 @@ namespace Android.Gms.Maps.Model
             IsInfoWindowShown = true;
         }
 
-        public void HideInfoWindow() => IsInfoWindowShown = false;
         public void Remove() => _map.Remove(this);
     }
 

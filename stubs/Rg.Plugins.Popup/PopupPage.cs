@@ -1,8 +1,6 @@
 // Stand-in for Rg.Plugins.Popup (not served here): the popup page base. A popup is a content page
 // shown over the current page; here it has no animation, so the end of its appearing animation is
-// signalled as soon as it appears. A tap on its background closes it unless that is turned off.
-using System.Linq;
-using System.Threading.Tasks;
+// signalled as soon as it appears.
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -36,12 +34,5 @@ namespace Rg.Plugins.Popup.Pages
         protected virtual void OnAppearingAnimationEnd() { }
 
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
-
-        // Called by the platform when the area around the popup is tapped.
-        public async Task SendBackgroundClick()
-        {
-            if (OnBackgroundClicked() && Navigation.ModalStack.Contains(this))
-                await Navigation.PopModalAsync();
-        }
     }
 }

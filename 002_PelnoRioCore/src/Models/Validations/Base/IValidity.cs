@@ -6,6 +6,5 @@ namespace PelnoRio.Core.Models.Validations.Base
     [MvvmCross.Preserve(AllMembers = true)]
     public interface IValidity
     {
-        bool IsValid { get; set; }
     }
 }
