@@ -326,7 +326,7 @@ namespace Android.Content
         // Hands the intent to the other app's activity that takes it; the activity manager keeps it.
         public virtual void StartActivity(Intent intent)
         {
-            if (intent.ResolveActivity(PackageManager) == null)
+            if (PackageManager.Resolve(intent) == null)
                 throw new ActivityNotFoundException($"No Activity found to handle {intent}");
             ((App.ActivityManager)GetSystemService(ActivityService)).Started(intent);
         }
@@ -588,12 +588,25 @@ namespace Android.Content.PM
         };
 
         // The activity of another app that takes the intent (the first whose filter matches), if any.
+        // From API 30 on, only when the manifest's <queries> declare an intent like it (its action, and
+        // the data's scheme or mime type where given), as Android lets the app see only those apps.
         public ComponentName ResolveActivity(Intent intent)
         {
-            var type = intent.Type ?? (intent.Data?.Scheme == "content" ? ContentResolver.GetType(intent.Data) : null);
+            var visible = !int.TryParse(Attribute(_manifest.Root.Element("uses-sdk"), "targetSdkVersion"), out var sdk) || sdk < 30
+                || _manifest.Root.Elements("queries").Elements("intent").Any(q => new IntentFilter(Attribute(q.Element("action"), "name"),
+                    Attribute(q.Element("data"), "scheme"), Attribute(q.Element("data"), "mimeType")).Matches(new Intent(intent.Action) { Data = intent.Data }, TypeOf(intent)));
+            return visible ? Resolve(intent) : null;
+        }
+
+        // Starting an activity is not limited by what the app sees.
+        internal ComponentName Resolve(Intent intent)
+        {
+            var type = TypeOf(intent);
             lock (InstalledActivities)
                 return InstalledActivities.FirstOrDefault(a => a.Filter.Matches(intent, type)).Activity;
         }
+
+        private static string TypeOf(Intent intent) => intent.Type ?? (intent.Data?.Scheme == "content" ? ContentResolver.GetType(intent.Data) : null);
 
         // The other apps' activities on this phone, each with the intents it takes (a stock phone's
         // system apps); the host installs or removes some to play another phone.
