@@ -1,8 +1,9 @@
 // Stand-in for Mono.Android's graphics (Android.Graphics): bitmaps as ARGB pixel arrays, a canvas
-// that fills rectangles, colours, rectangles and drawables. This host has no image codecs:
-// decoding gives null and compressing throws, as Android does for a format it cannot handle.
+// that fills rectangles, colours, rectangles and drawables. PNG and JPEG are decoded (StbImageSharp);
+// there is no encoder, so compressing throws, as Android does for a format it cannot handle.
 using System;
 using System.IO;
+using StbImageSharp;
 
 namespace Android.Graphics
 {
@@ -86,7 +87,17 @@ namespace Android.Graphics
 
     public static class BitmapFactory
     {
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => null;
+        // The image's pixels; null when the data is no image it can decode.
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
+        {
+            ImageResult image;
+            try { image = ImageResult.FromMemory(data[offset..(offset + length)], ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception) { return null; }
+            var bitmap = Bitmap.CreateBitmap(image.Width, image.Height, Bitmap.Config.Argb8888);
+            for (var i = 0; i < bitmap.Pixels.Length; i++)
+                bitmap.Pixels[i] = new Color(image.Data[4 * i], image.Data[4 * i + 1], image.Data[4 * i + 2], image.Data[4 * i + 3]);
+            return bitmap;
+        }
     }
 
     public class Canvas : Java.Lang.Object

@@ -164,7 +164,7 @@ namespace Android.Gms.Maps.Model
     public class BitmapDescriptor : Java.Lang.Object
     {
         internal BitmapDescriptor(Android.Graphics.Bitmap bitmap) => Bitmap = bitmap;
-        internal Android.Graphics.Bitmap Bitmap { get; }
+        public Android.Graphics.Bitmap Bitmap { get; }
     }
 
     public static class BitmapDescriptorFactory
@@ -192,14 +192,14 @@ namespace Android.Gms.Maps.Model
         internal Marker(Maps.GoogleMap map, MarkerOptions options)
         {
             _map = map;
-            (Title, Snippet, Position, HasIcon) = (options.Title, options.Snippet, options.Position, options.Icon != null);
+            (Title, Snippet, Position, Icon) = (options.Title, options.Snippet, options.Position, options.Icon);
         }
 
         public string Id { get; } = Guid.NewGuid().ToString();
         public string Title { get; }
         public string Snippet { get; }
         public LatLng Position { get; }
-        public bool HasIcon { get; }
+        public BitmapDescriptor Icon { get; }
         public bool IsInfoWindowShown { get; private set; }
 
         public void ShowInfoWindow()

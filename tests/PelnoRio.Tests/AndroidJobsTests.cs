@@ -315,6 +315,9 @@ namespace PelnoRio.Tests
             var map = NativeMap(phone, mapView);
             var tracker = phone.Until(() => map.Markers.SingleOrDefault());
             Assert.Equal((details.TrackerViewModel.Name, 47.3569, 8.5485, 12f), (tracker.Title, tracker.Position.Latitude, tracker.Position.Longitude, map.CameraPosition.Zoom));
+            var icon = tracker.Icon.Bitmap; // the loader's yellow icon with the red "Steht" status icon at its bottom right
+            Assert.Equal((48, Android.Graphics.Color.ParseColor("#F5B400").Argb, Android.Graphics.Color.ParseColor("#D32F2F").Argb),
+                (icon.Width, icon.GetPixel(0, 0), icon.GetPixel(icon.Width - 1, icon.Height - 1)));
             MapMarker tapped = null;
             mapView.InfoWindowTapped += (sender, marker) => tapped = marker;
 
