@@ -122,6 +122,8 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState)
             => Application.Current?.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
 
+        protected virtual void OnRestart() { }
+
         protected virtual void OnStart() => Application.Current?.Dispatch(c => c.OnActivityStarted(this));
 
         protected virtual void OnResume()
@@ -145,6 +147,7 @@ namespace Android.App
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults) { }
 
         internal void PerformCreate(Bundle bundle) => OnCreate(bundle);
+        internal void PerformRestart() => OnRestart();
         internal void PerformStart() => OnStart();
         internal void PerformResume()
         {
@@ -175,6 +178,7 @@ namespace Android.App
 
         public void CallApplicationOnCreate(Application app) => app.OnCreate();
         public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
+        public void CallActivityOnRestart(Activity activity) => activity.PerformRestart();
         public void CallActivityOnStart(Activity activity) => activity.PerformStart();
         public void CallActivityOnResume(Activity activity) => activity.PerformResume();
         public void CallActivityOnPause(Activity activity) => activity.PerformPause();

@@ -2,11 +2,12 @@
 // FormsActivity's OnCreate, OnStart and OnResume) with the app's main-thread work on one thread,
 // prints the shown page as text (title, toolbar, labels, fields, buttons, list rows, the dialogs,
 // toasts and loading messages on the window service, and the intents handed to other apps) and
-// takes one action a line from standard input: tap TEXT, type FIELD TEXT, pick OPTION, back, quit.
+// takes one action a line from standard input (see Act and the README).
 //   dotnet run --project stubs/Device -- --data DIR [--server URL]
 // --data is the app's data folder (HOME: the Personal folder holds its preferences and database);
 // --server writes the preference that points the app's fixed addresses at that server.
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,8 +16,14 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Locations;
+using Android.Provider;
 using Android.Runtime;
 using Android.Views;
+using PelnoRio.Droid.Renderers.GoogleMaps;
 using PelnoRio.UI.Views;
 using Plugin.Segmented.Control;
 using Xamarin.Essentials.Implementation;
@@ -29,18 +36,33 @@ using View = Xamarin.Forms.View;
 
 namespace PelnoRio.Phone
 {
-    // One line of the screen: its text, what tapping or picking a name does, the field typing fills.
+    // One line of the screen: its text, what tapping, picking or swiping a name does, a long press
+    // on its first target, the field typing fills and its Return key. Unnamed: a target or field
+    // with no text of its own, named after its row or the label before it.
     internal sealed class Line
     {
         public string Text;
         public readonly List<(string Name, Action Do)> Taps = new List<(string, Action)>();
         public readonly List<(string Name, Action Do)> Picks = new List<(string, Action)>();
+        public readonly List<(string Name, Action Do)> Swipes = new List<(string, Action)>();
         public string Field;
         public Action<string> Type;
+        public Action Enter;
+        public Action Hold;
         public bool Toggle;
+        public bool Unnamed;
 
         public Line(string text) => Text = text;
-        public bool Plain => Taps.Count == 0 && Picks.Count == 0 && Field == null && !Toggle;
+        public bool Plain => Taps.Count == 0 && Picks.Count == 0 && Swipes.Count == 0 && Type == null && !Toggle;
+
+        public void Name(string name)
+        {
+            Unnamed = false;
+            if (Type != null)
+                (Field, Text) = (name, name + Text);
+            else
+                (Taps[0], Text) = ((name, Taps[0].Do), $"<{name}>" + Text);
+        }
     }
 
     internal static class Program
@@ -48,6 +70,8 @@ namespace PelnoRio.Phone
         private static readonly MainLoop Ui = new MainLoop();
         private static readonly Android.App.Instrumentation Os = new Android.App.Instrumentation();
         private static PelnoRio.Droid.FormsActivity Activity;
+        private static Timer Gps;
+        private static bool Away;
 
         private static int Main(string[] args)
         {
@@ -140,14 +164,30 @@ namespace PelnoRio.Phone
             Console.Write(Ui.Run(Render));
         }
 
-        // Busy: the page says so and no dialog waits for the user.
+        // Busy: the page says so or shows a loading dialog, and no other dialog, app or permission
+        // waits for the user.
         private static bool Busy() => Shown() is Page page
             && !WindowManager.Instance.Dialogs.Any(d => !(d is Android.App.ProgressDialog))
-            && (page.IsBusy || page.BindingContext?.GetType().GetProperty("IsBusy")?.GetValue(page.BindingContext) is true);
+            && !Activities().Any(a => a.PendingResults.Count > 0 || a.PendingPermissionRequests.Count > 0)
+            && (page.IsBusy || page.BindingContext?.GetType().GetProperty("IsBusy")?.GetValue(page.BindingContext) is true
+                || WindowManager.Instance.Dialogs.Any() || MapLoading());
+
+        // The native maps of the maps shown, asked for once; a shown map whose map isn't here yet.
+        private static readonly Dictionary<Android.Gms.Maps.MapView, Android.Gms.Maps.GoogleMap> Maps = new Dictionary<Android.Gms.Maps.MapView, Android.Gms.Maps.GoogleMap>();
+
+        private static bool MapLoading()
+        {
+            foreach (var view in Descendants(Shown()).Select(e => (Platform.GetRenderer(e) as GoogleMapsViewRenderer)?.Control).Where(v => v != null && !Maps.ContainsKey(v)))
+            {
+                Maps[view] = null;
+                view.GetMapAsync(new OnMapReadyCallback(map => Maps[view] = map));
+            }
+            return Maps.ContainsValue(null);
+        }
 
         private static string Render()
         {
-            var text = new StringBuilder();
+            var text = new StringBuilder(Away ? "(the app is in the background)\n" : "");
             foreach (var line in Screen())
                 text.AppendLine(line.Text);
             foreach (var dialog in WindowManager.Instance.Dialogs)
@@ -157,6 +197,13 @@ namespace PelnoRio.Phone
                 text.AppendLine("toast: " + toast.Text);
             foreach (var intent in ((Android.App.ActivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ActivityService)).TakeStarted())
                 text.AppendLine("opened in another app: " + intent);
+            foreach (var activity in Activities())
+            {
+                foreach (var permissions in activity.PendingPermissionRequests.Values)
+                    text.AppendLine($"permission asked: {string.Join(", ", permissions)} (allow, deny)");
+                if (activity.PendingResults.Count > 0)
+                    text.AppendLine("waiting for the other app's answer (answer FILE..., cancel)");
+            }
             return text.AppendLine().ToString();
         }
 
@@ -173,6 +220,13 @@ namespace PelnoRio.Phone
                     default: return page;
                 }
         }
+
+        private static IEnumerable<VisualElement> Descendants(Element e) => ((IElementController)e)?.LogicalChildren
+            .SelectMany(c => Descendants(c).Prepend(c as VisualElement)).Where(c => c != null) ?? Enumerable.Empty<VisualElement>();
+
+        // The app's activity and the one above it (Essentials' before the camera), which may wait
+        // for another app's answer or the user's answer to a permission.
+        private static IEnumerable<Android.App.Activity> Activities() => new[] { Xamarin.Essentials.Platform.CurrentActivity, Activity }.Where(a => a != null).Distinct();
 
         private static FlyoutPage Drawer() => FormsApp.Current?.MainPage?.Navigation.ModalStack.Count == 0 ? FormsApp.Current.MainPage as FlyoutPage : null;
 
@@ -202,8 +256,16 @@ namespace PelnoRio.Phone
                     content[i].Taps.Add((content[i + 1].Text, content[i].Taps[0].Do));
                     content.RemoveAt(i + 1);
                 }
+            // What has no name of its own is named after the label before it.
+            string label = null;
+            foreach (var line in content)
+                if (line.Plain)
+                    label = line.Text;
+                else if (line.Unnamed)
+                    line.Name(label ?? (line.Type != null ? "text" : "area"));
             content.ForEach(l => l.Text = "  " + l.Text);
             lines.AddRange(content);
+            Number(lines);
             return lines;
         }
 
@@ -222,17 +284,42 @@ namespace PelnoRio.Phone
 
         private static Line Tap(string name, bool enabled, Action act)
         {
-            var line = new Line($"<{name}>" + (enabled ? "" : " (disabled)"));
+            var line = new Line((name == null ? "" : $"<{name}>") + (enabled ? "" : " (disabled)")) { Unnamed = name == null };
             line.Taps.Add((name, () => Enabled(enabled, act)));
             return line;
         }
 
         private static Line Field(VisualElement e, string name, string text, bool secret, Action<string> type)
         {
-            name = name ?? e.AutomationId ?? "text";
+            name = name ?? e.AutomationId;
             var shown = secret ? new string('*', text?.Length ?? 0) : text;
             return new Line($"{name}: \"{shown}\"" + (e.IsEnabled ? "" : " (disabled)"))
-                { Field = name, Type = value => Enabled(e.IsEnabled, () => type(value)) };
+                { Field = name, Unnamed = name == null, Type = value => Enabled(e.IsEnabled, () => type(value)) };
+        }
+
+        // Same names on one screen: the second and later are called "NAME #2", "NAME #3"...
+        private static void Number(List<Line> lines)
+        {
+            var seen = new Dictionary<string, int>();
+            int Count(string key) => seen[key] = seen.GetValueOrDefault(key) + 1;
+            foreach (var line in lines)
+            {
+                if (line.Field != null && Count("field " + line.Field) is var n && n > 1)
+                    (line.Text, line.Field) = (line.Text.Insert(line.Text.IndexOf(line.Field + ":", StringComparison.Ordinal) + line.Field.Length, " #" + n), line.Field + " #" + n);
+                foreach (var (kind, targets) in new[] { ("tap ", line.Taps), ("swipe ", line.Swipes) })
+                {
+                    var counts = targets.Select(t => Count(kind + t.Name)).ToList();
+                    for (var i = targets.Count - 1; i >= 0; i--)
+                    {
+                        var at = line.Text.LastIndexOf($"<{targets[i].Name}>", StringComparison.Ordinal);
+                        if (counts[i] < 2 || at < 0)
+                            continue;
+                        var name = $"{targets[i].Name} #{counts[i]}";
+                        line.Text = line.Text.Remove(at, targets[i].Name.Length + 2).Insert(at, $"<{name}>");
+                        targets[i] = (name, targets[i].Do);
+                    }
+                }
+            }
         }
 
         // Text on one line; icon-font glyphs (private use area) are left out, but for the few that
@@ -255,7 +342,7 @@ namespace PelnoRio.Phone
             switch (element)
             {
                 case Button b:
-                    lines.Add(Tap(Caption(b.Text) ?? b.AutomationId ?? "button", enabled, ((IButtonController)b).SendClicked));
+                    lines.Add(Tap(Caption(b.Text) ?? b.AutomationId, enabled, ((IButtonController)b).SendClicked));
                     return;
                 case Seldenor.CheckBox.Core.CheckBox c:
                     lines.Add(Toggle(c.IsToggled, enabled, () => Press(c)));
@@ -267,7 +354,9 @@ namespace PelnoRio.Phone
                     lines.Add(Toggle(c.IsChecked, enabled, () => c.IsChecked = !c.IsChecked));
                     return;
                 case Entry e:
-                    lines.Add(Field(e, e.Placeholder, e.Text, e.IsPassword, v => e.Text = v));
+                    var entry = Field(e, e.Placeholder, e.Text, e.IsPassword, v => e.Text = v);
+                    entry.Enter = () => Enabled(e.IsEnabled, ((IEntryController)e).SendCompleted);
+                    lines.Add(entry);
                     return;
                 case Editor e:
                     lines.Add(Field(e, e.Placeholder, e.Text, false, v => e.Text = v));
@@ -304,7 +393,7 @@ namespace PelnoRio.Phone
                 case Label l:
                     var text = l.Text ?? l.FormattedText?.ToString();
                     if (l is ExtendedLabel { TapCommand: { } } || Tappable(l))
-                        lines.Add(Tap(Caption(text) ?? "label", enabled, () => Press(l)));
+                        lines.Add(Tap(Caption(text), enabled, () => Press(l)));
                     else if (Clean(text) is { Length: > 0 } clean)
                         lines.Add(new Line(clean));
                     return;
@@ -319,12 +408,32 @@ namespace PelnoRio.Phone
                     }
                     return;
                 case SelectableItemsView items:
-                    foreach (var item in items.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
+                    View Show(DataTemplate template, object item)
                     {
-                        var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-                        var view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
-                        view.BindingContext = item;
-                        view.Parent = items;
+                        template = template is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : template;
+                        var shown = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                        shown.BindingContext = item;
+                        shown.Parent = items;
+                        return shown;
+                    }
+                    var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                    if (source.Count == 0 && items.EmptyView is View empty)
+                    {
+                        empty.Parent = items;
+                        Walk(empty, lines);
+                    }
+                    else if (source.Count == 0 && items.EmptyView != null)
+                        lines.Add(new Line(items.EmptyView.ToString()));
+                    // A grouped list: each group's header, then its rows.
+                    var grouped = items is GroupableItemsView { IsGrouped: true } groups ? groups : null;
+                    foreach (var item in grouped == null ? source : source.SelectMany(g => ((IEnumerable)g).Cast<object>().Prepend(new Grouped(g))))
+                    {
+                        if (item is Grouped group)
+                        {
+                            Walk(Show(grouped.GroupHeaderTemplate, group.Group), lines);
+                            continue;
+                        }
+                        var view = Show(items.ItemTemplate, item);
                         var mark = items.SelectionMode != SelectionMode.Multiple ? null : items.SelectedItems.Contains(item) ? "[x]" : "[ ]";
                         if (items.SelectionMode == SelectionMode.None)
                             Walk(view, lines);
@@ -338,8 +447,16 @@ namespace PelnoRio.Phone
                             }, lines);
                     }
                     return;
+                case SwipeView swipe:
+                    Row(swipe, null, enabled, null, lines);
+                    return;
+                case PelnoRio.UI.Views.GoogleMaps.GoogleMapsView map when (Platform.GetRenderer(map) as GoogleMapsViewRenderer)?.Control is { } mapView
+                                                                            && Maps.GetValueOrDefault(mapView) is { } nativeMap:
+                    foreach (var marker in nativeMap.Markers)
+                        lines.Add(new Line($"map marker: {marker.Title}" + (marker.Icon == null ? " (the map's pin)" : $" (its icon, {marker.Icon.Bitmap.Width}x{marker.Icon.Bitmap.Height})")));
+                    return;
                 case View v when Tappable(v):
-                    Row(v, null, enabled, () => Press(v), lines);
+                    Row(v, null, enabled, () => Press(v), lines, Hold(v));
                     return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
@@ -355,9 +472,13 @@ namespace PelnoRio.Phone
             return line;
         }
 
-        // A list row or tappable view: its plain texts joined make the row's text; what in it can
-        // be tapped or typed into stays a line of its own, after the row.
-        private static void Row(View view, string text, bool enabled, Action tap, List<Line> lines)
+        private sealed record Grouped(object Group);
+
+        // A list row, tappable view or swipe view: its plain texts joined make the row's text, which
+        // names what in it has no name of its own (the first of those stands for a row that can't
+        // be tapped, as the first target does for one without text); what in it can be tapped or
+        // typed into stays a line of its own, after the row. The row's swipe items show on its line.
+        private static void Row(View view, string text, bool enabled, Action tap, List<Line> lines, Action hold = null)
         {
             var inner = new List<Line>();
             if (view != null)
@@ -366,9 +487,30 @@ namespace PelnoRio.Phone
             if (view is Label l)
                 inner.Add(new Line(Clean(l.Text ?? l.FormattedText?.ToString())));
             text = string.Join(" | ", new[] { text }.Concat(inner.Where(i => i.Plain).Select(i => i.Text)).Where(t => !string.IsNullOrEmpty(t)));
-            if (text.Length > 0)
-                lines.Add(Tap(text, enabled, tap));
+            var unnamed = text.Length > 0 ? inner.Where(i => i.Unnamed).ToList() : new List<Line>();
+            unnamed.ForEach(i => i.Name(text));
+            var row = tap != null ? Tap(text.Length > 0 ? text : null, enabled, tap)
+                : unnamed.FirstOrDefault() ?? (text.Length > 0 ? null : inner.FirstOrDefault(i => !i.Plain)) ?? new Line(text);
+            row.Hold = hold;
+            foreach (var item in view is SwipeView swipe ? swipe.LeftItems.Concat(swipe.RightItems).OfType<SwipeItem>().Where(i => i.IsVisible) : Enumerable.Empty<SwipeItem>())
+            {
+                var name = Caption(item.Text) ?? Caption((item.IconImageSource as FontImageSource)?.Glyph) ?? "item";
+                row.Text += (row.Swipes.Count == 0 ? " swipe:" : "") + $" <{name}>";
+                row.Swipes.Add((name, () => Enabled(view.IsEnabled && item.IsEnabled, ((ISwipeItem)item).OnInvoked)));
+            }
+            if ((row.Unnamed || row.Text.Length > 0) && !inner.Contains(row))
+                lines.Add(row);
             lines.AddRange(inner.Where(i => !i.Plain));
+        }
+
+        // A long press on a row of a Telerik list: the native list's item long click at its position.
+        private static Action Hold(View row)
+        {
+            if (!(row.Parent?.Parent?.Parent is Telerik.XamarinForms.DataControls.RadListView list)
+                || !(Platform.GetRenderer(list) is Telerik.XamarinForms.DataControlsRenderer.Android.ListViewRenderer renderer))
+                return null;
+            var position = ((Layout<View>)row.Parent).Children.Where(c => !(c.BindingContext is Telerik.XamarinForms.DataControls.ListView.GroupHeaderContext)).ToList().IndexOf(row);
+            return () => renderer.Control.ListView.PerformItemLongClick(position);
         }
 
         // A tap as the user gives it: a touch on the element's native view; when no native view
@@ -438,13 +580,105 @@ namespace PelnoRio.Phone
                         return $"nothing to {verb} named \"{arg}\"" + (dialog != null ? " in the dialog" : "");
                     target();
                     return null;
+                case "swipe":
+                case "hold":
+                    var found = Find(verb == "swipe" ? lines.SelectMany(l => l.Swipes) : lines.Where(l => l.Hold != null).Select(l => (l.Taps[0].Name, l.Hold))).Do;
+                    if (found == null)
+                        return $"nothing to {verb} named \"{arg}\"";
+                    found();
+                    return null;
                 case "type":
-                    var field = lines.Where(l => l.Field != null && (arg.Equals(l.Field, StringComparison.OrdinalIgnoreCase)
-                                                                  || arg.StartsWith(l.Field + " ", StringComparison.OrdinalIgnoreCase)))
+                case "enter":
+                    // The field whose whole name begins the line, else one whose name holds the
+                    // words before the text's last word (enter: holds them all).
+                    var fields = lines.Where(l => l.Field != null).ToList();
+                    var field = fields.Where(l => arg.Equals(l.Field, StringComparison.OrdinalIgnoreCase) || arg.StartsWith(l.Field + " ", StringComparison.OrdinalIgnoreCase))
                         .OrderByDescending(l => l.Field.Length).FirstOrDefault();
-                    if (field == null)
+                    var text = field == null ? null : arg.Substring(field.Field.Length).Trim();
+                    var part = verb == "enter" ? arg : arg.Substring(0, Math.Max(0, arg.LastIndexOf(' ')));
+                    if (field == null && part.Length > 0)
+                        (field, text) = (fields.FirstOrDefault(l => l.Field.Contains(part, StringComparison.OrdinalIgnoreCase)), arg.Substring(part.Length).Trim());
+                    if (field == null || verb == "enter" && field.Enter == null)
                         return $"no field for \"{arg}\"";
-                    field.Type(arg.Substring(field.Field.Length).Trim());
+                    if (verb == "type")
+                        field.Type(text);
+                    else
+                        field.Enter();
+                    return null;
+                case "answer":
+                case "cancel":
+                    var waiting = Activities().FirstOrDefault(a => a.PendingResults.Count > 0);
+                    if (waiting == null)
+                        return "no app waits for an answer";
+                    var request = waiting.PendingResults.First();
+                    var files = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToList();
+                    if (verb == "answer" && (files.Count == 0 || files.Any(f => !File.Exists(f))))
+                        return "answer takes the files of this machine that the other app gives";
+                    Intent result = null;
+                    // The camera writes the photo where the app asked; a picker gives the files back.
+                    if (verb == "answer" && request.Value.Extras?.Get(MediaStore.ExtraOutput) is Android.Net.Uri output)
+                        using (var photo = waiting.ContentResolver.OpenOutputStream(output))
+                        using (var file = File.OpenRead(files[0]))
+                            file.CopyTo(photo);
+                    else if (verb == "answer")
+                    {
+                        var uris = files.Select(f => Android.Net.Uri.FromFile(new Java.IO.File(f))).ToList();
+                        var clip = new ClipData("files", new ClipData.Item(uris[0]));
+                        uris.Skip(1).ToList().ForEach(u => clip.AddItem(new ClipData.Item(u)));
+                        result = uris.Count == 1 ? new Intent { Data = uris[0] } : new Intent { ClipData = clip };
+                    }
+                    Os.CallActivityOnActivityResult(waiting, request.Key, verb == "answer" ? Result.Ok : Result.Canceled, result);
+                    return null;
+                case "allow":
+                case "deny":
+                    var asking = Activities().FirstOrDefault(a => a.PendingPermissionRequests.Count > 0);
+                    if (asking == null)
+                        return "no permission is asked for";
+                    var (code, permissions) = asking.PendingPermissionRequests.First();
+                    Os.CallActivityOnRequestPermissionsResult(asking, code, permissions, permissions.Select(_ => verb == "allow" ? Permission.Granted : Permission.Denied).ToArray());
+                    return null;
+                case "revoke":
+                    // The user turns the permission off in the phone's settings for the app.
+                    Os.RevokeRuntimePermission(arg.Contains('.') ? arg : "android.permission." + arg.ToUpperInvariant());
+                    return null;
+                case "position":
+                    // The phone's GPS fix, every second, and the address its geocoder knows there.
+                    var parts = arg.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length < 2 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+                                         || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
+                        return "position LATITUDE LONGITUDE [POSTAL-CODE TOWN]";
+                    var locations = (LocationManager)Android.App.Application.Context.GetSystemService(Context.LocationService);
+                    locations.AddTestProvider(LocationManager.GpsProvider);
+                    if (parts.Length > 2)
+                        Geocoder.AddTestAddress(new Address { Latitude = latitude, Longitude = longitude, PostalCode = parts[2], Locality = parts.ElementAtOrDefault(3) });
+                    Gps?.Dispose();
+                    Gps = new Timer(_ => locations.SetTestProviderLocation(LocationManager.GpsProvider,
+                        new Location(LocationManager.GpsProvider) { Latitude = latitude, Longitude = longitude, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }), null, 0, 1000);
+                    return null;
+                case "leave":
+                case "return":
+                    if (Away == (verb == "leave"))
+                        return verb == "leave" ? "the app is in the background" : "the app is in front";
+                    Away = verb == "leave";
+                    if (Away)
+                    {
+                        Os.CallActivityOnPause(Activity);
+                        Os.CallActivityOnStop(Activity);
+                    }
+                    else
+                    {
+                        Os.CallActivityOnRestart(Activity);
+                        Os.CallActivityOnStart(Activity);
+                        Os.CallActivityOnResume(Activity);
+                    }
+                    return null;
+                case "drop":
+                    var dropped = Path.GetFullPath(arg);
+                    var dropOn = Descendants(Shown()).FirstOrDefault(e => e.Effects.OfType<PelnoRio.UI.Effects.MultitaskingDropEffect>().Any());
+                    var view = dropOn == null ? null : Platform.GetRenderer(dropOn)?.View;
+                    if (!File.Exists(dropped) || view == null || !view.DispatchDragEvent(new DragEvent(DragAction.Started, null)))
+                        return "drop takes a file of this machine, on a page that takes it";
+                    view.DispatchDragEvent(new DragEvent(DragAction.Drop, new ClipData("files", new ClipData.Item(Android.Net.Uri.FromFile(new Java.IO.File(dropped))))));
                     return null;
                 case "back":
                     if (dialog != null)
@@ -455,7 +689,7 @@ namespace PelnoRio.Phone
                         Activity.OnBackPressed();
                     return null;
                 default:
-                    return $"unknown action \"{verb}\" (tap TEXT, type FIELD TEXT, pick OPTION, back, quit)";
+                    return $"unknown action \"{verb}\" (tap, type, pick, swipe, hold, enter, answer, cancel, allow, deny, revoke, position, leave, return, drop, back, quit)";
             }
         }
     }
