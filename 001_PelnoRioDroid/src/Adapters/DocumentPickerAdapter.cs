@@ -89,8 +89,8 @@ namespace PelnoRio.Droid.Adapters
                 throw new InvalidOperationException("Two pickers cannot be shown at the same time");
 
             var intent = new Intent(Intent.ActionGetContent);
-            // Despite the method name, this picker accepts any file type.
-            intent.SetType("*/*");
+            // This picker is limited to images.
+            intent.SetType("image/*");
             intent.AddCategory(Intent.CategoryOpenable);
             
             if (intent.ResolveActivity(Activity.PackageManager) == null)
@@ -101,7 +101,7 @@ namespace PelnoRio.Droid.Adapters
 
             _tcs = new TaskCompletionSource<ILocalDocumentModel>();
 
-            Activity.StartActivityForResult(Intent.CreateChooser(intent, _resources["DocumentPickerTitlePickFile"]), PickImageId);
+            Activity.StartActivityForResult(Intent.CreateChooser(intent, _resources["DocumentPickerTitlePickImage"]), PickImageId);
             return _tcs.Task;
         }
 
