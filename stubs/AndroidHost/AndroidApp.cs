@@ -356,7 +356,7 @@ namespace Android.Content
         public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(FilePath(uri));
 
         // The type a provider gives its content: from the file's extension, as FileProvider does.
-        public static string GetType(Android.Net.Uri uri) => Path.GetExtension(uri.Path)?.ToLowerInvariant() switch
+        public string GetType(Android.Net.Uri uri) => Path.GetExtension(uri.Path)?.ToLowerInvariant() switch
         {
             ".jpg" or ".jpeg" => "image/jpeg", ".png" => "image/png", ".pdf" => "application/pdf", ".txt" => "text/plain",
             _ => "application/octet-stream",
@@ -412,7 +412,7 @@ namespace Android.Content
         public static Intent CreateChooser(Intent target, string title)
             => new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
 
-        public override string ToString() => $"Intent {{ act={Action} dat={Data} typ={Type} }}";
+        public override string ToString() => $"Intent {{ act={Action} dat={Data} typ={Type}{(HasExtra(ExtraStream) ? $" stream={Extras.Get(ExtraStream)}" : "")} }}";
     }
 
     [Flags]
@@ -610,7 +610,7 @@ namespace Android.Content.PM
                 return InstalledActivities.FirstOrDefault(a => a.Filter.Matches(intent, type)).Activity;
         }
 
-        private static string TypeOf(Intent intent) => intent.Type ?? (intent.Data?.Scheme == "content" ? ContentResolver.GetType(intent.Data) : null);
+        private static string TypeOf(Intent intent) => intent.Type ?? (intent.Data?.Scheme == "content" ? Android.App.Application.Context.ContentResolver.GetType(intent.Data) : null);
 
         // The other apps' activities on this phone, each with the intents it takes (a stock phone's
         // system apps); the host installs or removes some to play another phone.

@@ -54,6 +54,8 @@ namespace Android.Net
         public static Uri Parse(string uriString) => new Uri(uriString);
         public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.Path).AbsoluteUri);
 
+        public static string Encode(string s) => System.Uri.EscapeDataString(s);
+
         public string Scheme => _text.Contains(':') ? _text.Substring(0, _text.IndexOf(':')) : null;
 
         public string Path => System.Uri.TryCreate(_text, UriKind.Absolute, out var u)

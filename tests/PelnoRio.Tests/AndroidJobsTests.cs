@@ -183,8 +183,8 @@ namespace PelnoRio.Tests
             Assert.Equal(((FilePreviewerViewModel)preview.BindingContext).FilePath, photo.ImageUri.Path);
             ((FilePreviewerViewModel)preview.BindingContext).ShareCommand.Execute(null);
             var send = phone.Until(() => Started().SingleOrDefault());
-            Assert.Equal(Intent.ActionSend, send.Action);
-            Assert.Equal(File.ReadAllBytes(((FilePreviewerViewModel)preview.BindingContext).FilePath), ReadAll(phone, send.Data));
+            Assert.Equal((Intent.ActionSend, "image/png"), (send.Action, send.Type));
+            Assert.Equal(File.ReadAllBytes(((FilePreviewerViewModel)preview.BindingContext).FilePath), ReadAll(phone, (Android.Net.Uri)send.Extras.Get(Intent.ExtraStream)));
             Settle(phone, browser.ViewModel);
         }
 

@@ -116,8 +116,10 @@ namespace PelnoRio.Droid.Adapters
         {
             var uri = FileProvider
                 .GetUriForFile(Application.Context, FileProviderAuthority, new File(filePath));
-            // The URI is passed as the intent data, not as ExtraStream.
-            var sharingIntent = new Intent(Intent.ActionSend, uri);
+            // The URI is passed as ExtraStream, with the MIME type reported by the provider.
+            var sharingIntent = new Intent(Intent.ActionSend);
+            sharingIntent.SetType(AppContext.ContentResolver.GetType(uri) ?? "*/*");
+            sharingIntent.PutExtra(Intent.ExtraStream, uri);
             // Grants the receiving app read access to the content URI for this one intent.
             sharingIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
             if (sharingIntent.ResolveActivity(Activity.PackageManager) == null)
@@ -151,8 +153,8 @@ namespace PelnoRio.Droid.Adapters
         public Task OpenAddressAsync(string freeTextAddress)
         {
             // Line breaks are joined with commas so a multi-line address becomes one query; the
-            // text is not escaped.
-            var geoUri = "geo:0,0?q=" + freeTextAddress.Replace("\n", ", ");
+            // text is escaped.
+            var geoUri = "geo:0,0?q=" + Uri.Encode(freeTextAddress.Replace("\n", ", "));
             var mapIntent = new Intent(Intent.ActionView, Uri.Parse(geoUri));
             if (mapIntent.ResolveActivity(Activity.PackageManager) == null)
             {
