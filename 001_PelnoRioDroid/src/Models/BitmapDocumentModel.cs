@@ -31,7 +31,7 @@ namespace PelnoRio.Droid.Models
                 // Each call encodes the bitmap again into a fresh stream that the caller must
                 // dispose.
                 var memoryStream = new MemoryStream();
-                _bitmap.Compress(Bitmap.CompressFormat.Jpeg, 0, memoryStream);
+                _bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, memoryStream);
                 // Rewind after writing, or a reader would start at the end and read nothing.
                 memoryStream.Position = 0;
                 return Task.FromResult((Stream)memoryStream);
