@@ -245,6 +245,7 @@ namespace PelnoRio.Droid.Renderers.GoogleMaps
             if (e.OldElement == e.NewElement)
                 return;
             
+            MapView? oldMapView = null;
             if (e.OldElement is not null)
             {
                 // Cleanup
@@ -260,14 +261,14 @@ namespace PelnoRio.Droid.Renderers.GoogleMaps
                 }
                 
                 // Unsubscribe
-                MapView? oldMapView = Control;
+                oldMapView = Control;
                 GoogleMap nativeMapOld = await oldMapView.GetGoogleMapAsync();
                 Uninitialize(nativeMapOld);
-                oldMapView?.Dispose();
+                _initializedNativeMap = null;
             }
 
             // Configure new element
-            if (e.NewElement is not null && Control is null)
+            if (e.NewElement is not null && (Control is null || Control == oldMapView))
             {
                 Element.OpenMarkerRequested += Element_OpenMarkerRequested;
                 Element.OpenPositionRequested += Element_OpenPositionRequested;
@@ -280,6 +281,11 @@ namespace PelnoRio.Droid.Renderers.GoogleMaps
                 mapView.OnResume();
                 
                 SetNativeControl(mapView);
+                if (oldMapView is not null)
+                {
+                    RemoveView(oldMapView);
+                    oldMapView.Dispose();
+                }
 
                 Control.GetGoogleMap(nativeMap =>
                 {
