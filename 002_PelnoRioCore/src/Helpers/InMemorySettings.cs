@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using PelnoRio.Core.Adapters;
 using Xamarin.Essentials.Interfaces;
@@ -22,14 +23,14 @@ namespace PelnoRio.Core.Helpers
         private IDictionary<string, object> Table(string sharedName = "")
         {
             // The lock covers only finding or creating a table; reads and writes on the returned
-            // dictionary happen after it is released.
+            // concurrent dictionary happen after it is released.
             lock (_lock)
             {
                 // Any name, including one never written, gets an empty table on first use, so
                 // reads of unknown tables return defaults instead of throwing.
                 if (!_tables.ContainsKey(sharedName))
                 {
-                    _tables[sharedName] = new Dictionary<string, object>();
+                    _tables[sharedName] = new ConcurrentDictionary<string, object>();
                 }
 
                 return _tables[sharedName];
