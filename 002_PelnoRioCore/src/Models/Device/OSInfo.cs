@@ -32,8 +32,8 @@ namespace PelnoRio.Core.Models.Device
         /// <summary>
         /// Lollipop / 5.0 and above
         /// </summary>
-        public static bool IsAndroidLollipopOrNewer(this OSInfo info) => info.Type == OSType.Android && info.Version.Major >= 21;
+        public static bool IsAndroidLollipopOrNewer(this OSInfo info) => info.Type == OSType.Android && info.Version?.Major >= 21;
 
-        public static bool Is_iOS11_OrNewer(this OSInfo info) => info.Type == OSType.iOS && info.Version.Major >= 11;
+        public static bool Is_iOS11_OrNewer(this OSInfo info) => info.Type == OSType.iOS && info.Version?.Major >= 11;
     }
 }
