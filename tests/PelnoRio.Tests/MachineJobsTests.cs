@@ -244,7 +244,7 @@ namespace PelnoRio.Tests
         }
 
         [Fact]
-        public void AMaintenanceOfAnUnknownMachineGivesTheAppsError()
+        public void AMaintenanceOfAnUnknownMachineShowsItsPlanWithoutMachineRows()
         {
             using var backend = new BackendHost();
             using var phone = new Phone(backend.Url, signedIn: true);
@@ -252,10 +252,10 @@ namespace PelnoRio.Tests
 
             var details = OpenMaintenance(phone, "W500");
 
-            Assert.Null(details.Details);
-            var toasts = Phone.TakeToasts();
-            Assert.NotEmpty(toasts);
-            Assert.All(toasts, toast => Assert.StartsWith("Sorry, error while loading maintenance", toast));
+            var rows = details.Details.Select(r => (r.Key, r.Value)).ToList();
+            Assert.Contains(("Counter reading", "860"), rows);
+            Assert.DoesNotContain(rows, r => r.Key == "Brand");
+            Assert.Empty(Phone.TakeToasts());
             Assert.Empty(details.HistoryViewModel);
             Assert.False(Phone.Descendants(phone.Shown).OfType<MaintenanceHistoryView>().Single().IsVisible);
         }

@@ -82,14 +82,14 @@ namespace PelnoRio.Core.Services.Maintenance
                     // different values or a different item type.
                     var data = (new[]
                     {
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelEnclosureNo"], machine.AnlageNr),
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelCostCentre"], machine.BestKst),
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelConstructionYear"], machine.Baujahr),
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelLifeTime"], machine.Nd),
-                        new MachineDetailItemViewModel.InData(DetailItemViewModelType.Primary, _resources["MachinesPageLabelBrand"], machine.Text02), 
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelType"], machine.Text04), 
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelSerialNo"], machine.Text01), 
-                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelEngineNo"], machine.Text03), 
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelEnclosureNo"], machine?.AnlageNr),
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelCostCentre"], machine?.BestKst),
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelConstructionYear"], machine?.Baujahr),
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelLifeTime"], machine?.Nd),
+                        new MachineDetailItemViewModel.InData(DetailItemViewModelType.Primary, _resources["MachinesPageLabelBrand"], machine?.Text02), 
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelType"], machine?.Text04), 
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelSerialNo"], machine?.Text01), 
+                        new MachineDetailItemViewModel.InData(_resources["MachinesPageLabelEngineNo"], machine?.Text03), 
                         new MachineDetailItemViewModel.InData(_resources["MaintenancePageLabelCounterReading"], model.CountReading), 
                         new MachineDetailItemViewModel.InData(_resources["MaintenancePageLabelInterval"], model.Interval), 
                         new MachineDetailItemViewModel.InData(_resources["MaintenancePageLabelDue"], model.Date), 
@@ -121,8 +121,8 @@ namespace PelnoRio.Core.Services.Maintenance
                 }
                 catch(Exception e)
                 {
-                    // If no machine matches InvNo, machine is null, and reading its fields throws.
-                    // That exception ends up here like any API failure. Unlike
+                    // If no machine matches InvNo, its rows are null and filtered out.
+                    // An API failure ends up here. Unlike
                     // GetPlannedServicesAsync, nothing is logged.
                     return new ApiClientResponse<IList<MaintenanceDetailItemViewModel>, string>(e.Message);
                 }
