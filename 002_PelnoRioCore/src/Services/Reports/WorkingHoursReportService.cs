@@ -74,8 +74,8 @@ namespace PelnoRio.Core.Services.Reports
                     // Each detail's value becomes its summed working durations plus its Std. For
                     // example, durations of 3.5 and 4 with Std 0 give 7.5. The Concat and GroupBy
                     // below also add an entry for details without time records. Union compares
-                    // whole key/value pairs, so the final ToDictionary throws if the same RowId
-                    // appears with two different values.
+                    // whole key/value pairs, so the final step keeps the last value for a RowId
+                    // that appears with two different values.
                     timeReportingDataResult = timeReportingData
                         .GroupBy(trd => new { trd.EmployeeDetailId })
                         .ToDictionary(g => g.Key.EmployeeDetailId, g => g.Sum(trm => trm.GetWorkingDuration()));
@@ -88,7 +88,8 @@ namespace PelnoRio.Core.Services.Reports
                     timeReportingDataResult = timeReportingDataResult.Union(
                         absences.ToDictionary(a => a.RowId, a => a.Std))
                         .Union(expenses.ToDictionary(a => a.RowId, a => a.Std))
-                        .ToDictionary(g => g.Key, g => g.Value);
+                        .GroupBy(next => next.Key)
+                        .ToDictionary(g => g.Key, g => g.Last().Value);
                 } else
                 {
                     // Without construction time, each detail counts only its Std. A duplicate
