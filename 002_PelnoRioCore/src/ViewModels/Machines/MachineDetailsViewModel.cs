@@ -315,7 +315,7 @@ namespace PelnoRio.Core.ViewModels.Machines
         }
 
         private Task OpenDocumentsAsync()
-            => NavigationService.Navigate(DocumentsBrowserViewModel);
+            => DocumentsBrowserViewModel == null ? Task.CompletedTask : NavigationService.Navigate(DocumentsBrowserViewModel);
         #endregion
     }
 }
