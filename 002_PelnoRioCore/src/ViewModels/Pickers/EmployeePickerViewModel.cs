@@ -41,8 +41,8 @@ namespace PelnoRio.Core.ViewModels.Pickers
         }
 
         /// <summary>
-        /// Every keystroke starts a new filter run that nobody awaits, so an older run may finish
-        /// after a newer one and set Data last.
+        /// Every keystroke starts a new filter run that nobody awaits; a run that finishes after the
+        /// filter or list has changed leaves Data as it is.
         /// </summary>
         public string FilterText
         {
@@ -129,10 +129,15 @@ namespace PelnoRio.Core.ViewModels.Pickers
             }
             else
             {
-                Data = await Task.Run(() =>
+                var result = await Task.Run(() =>
                     all
                         .Where(next => next.Apply(filter))
                         .ToList());
+
+                if (filter == FilterText && all == _allData)
+                {
+                    Data = result;
+                }
             }
         }
 
