@@ -71,8 +71,8 @@ namespace PelnoRio.Core.ViewModels.Pickers
 				// FilterText.
 				SetProperty(ref _filterText, value);
 
-				// Fire-and-forget: quick typing can start several filters, and the last to finish
-				// sets Data.
+				// Fire-and-forget: quick typing can start several filters, and only a pass whose
+				// inputs are still current sets Data.
 				PerformFilterAsync().DiscardTask();
 			}
 		}
@@ -183,7 +183,10 @@ namespace PelnoRio.Core.ViewModels.Pickers
 			else
 			{
 				// Filtering runs off the UI thread; the result is a new list.
-				Data = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+				var filtered = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+
+				if (filter == FilterText && ReferenceEquals(allData, _allData))
+					Data = filtered;
 			}
 		}
 
