@@ -141,7 +141,11 @@ namespace PelnoRio.Core.ViewModels.Pickers
 			else
 			{
 				// Filtered on a worker thread into a new list.
-				Data = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+				var result = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+				if (filter == FilterText && ReferenceEquals(allData, _allData))
+				{
+					Data = result;
+				}
 			}
 		}
 
