@@ -46,7 +46,7 @@ namespace PelnoRio.Core.ViewModels.Pickers
             Model = parameter ?? throw new System.ArgumentNullException(nameof(parameter));
             // The number and the title are joined by a space so a search matches either one; "12
             // Overtime" matches both "12" and "over".
-            SearchText = string.Format($"{parameter.Lsta} {parameter.Title}");
+            SearchText = $"{parameter.Lsta} {parameter.Title}";
         }
 
         public bool Apply(string filter)
