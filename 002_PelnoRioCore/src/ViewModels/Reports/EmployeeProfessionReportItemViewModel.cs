@@ -159,7 +159,13 @@ namespace PelnoRio.Core.ViewModels.Reports
         private bool HasTimeReportingRecords
         {
             get => _hasTimeReportingRecords;
-            set => SetProperty(ref _hasTimeReportingRecords, value);
+            set
+            {
+                if (SetProperty(ref _hasTimeReportingRecords, value))
+                {
+                    RaisePropertiesChanged(nameof(IsDirectEditAllowed));
+                }
+            }
         }
 
         /// <summary>
