@@ -161,12 +161,17 @@ namespace PelnoRio.Core.ViewModels.Reports
 		{
 			IsBusy = true;
 
-			Reports = await _reportsService.LoadReportsAsync();
-			// Selection is restored after the list is replaced, since it looks items up in the new
-			// list.
-			OpenLastItem();
-
-			IsBusy = false;
+			try
+			{
+				Reports = await _reportsService.LoadReportsAsync();
+				// Selection is restored after the list is replaced, since it looks items up in the new
+				// list.
+				OpenLastItem();
+			}
+			finally
+			{
+				IsBusy = false;
+			}
 		}
 
 		/// <summary>
