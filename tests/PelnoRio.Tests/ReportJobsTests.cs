@@ -233,10 +233,11 @@ namespace PelnoRio.Tests
 
             form.AddEmployeeCommand.Execute(null);
             Tick(phone, phone.Until(() => phone.Shown as EmployeePickerPage), "P2", "P3");
-            var brunner = phone.Until(() => form.Employees.FirstOrDefault(e => e.Name == "Brunner"));
+            var brunner = phone.Until(() => form.Employees.FirstOrDefault(e => e.Name == "Brunner" && e.ReportItems.Any()));
             Assert.Equal("Elektriker", brunner.ReportItems.Single().Text);
-            Assert.Equal("Mechaniker", phone.Until(() => form.Employees.FirstOrDefault(e => e.Name == "Meier"))?.ReportItems.Single().Text);
+            Assert.Equal("Mechaniker", phone.Until(() => form.Employees.FirstOrDefault(e => e.Name == "Meier")?.ReportItems.SingleOrDefault())?.Text);
             Phone.TakeToasts();
+            phone.Until(() => form.AddEmployeeCommand.CanExecute(null));
             form.AddEmployeeCommand.Execute(null);
             Tick(phone, phone.Until(() => phone.Shown as EmployeePickerPage), "P2");
             Assert.Equal("Employees Brunner already added to list. Skipping", phone.Until(() => Phone.TakeToasts().FirstOrDefault()));

@@ -425,14 +425,13 @@ namespace PelnoRio.Core.ViewModels.Reports
         {
             // A report with no machine has nothing to look up documents for, so any earlier
             // browser is cleared.
-            if (InvNo == null)
+            if (InvNo == null || ReportModel == null)
             {
                 DocumentsBrowserViewModel = null;
                 return;
             }
 
-            // This dereferences ReportModel. If creating the empty report failed, it throws here
-            // when InvNo is set.
+            // This dereferences ReportModel, which is known to be set here.
             var response = await _documentsService.LoadMachineReportDocumentsAsync(InvNo, ReportModel.Guid, _viewModelLoader, Title);
             if (response.HasData)
             {
@@ -451,7 +450,7 @@ namespace PelnoRio.Core.ViewModels.Reports
         {
             // Favorites are only added to a report that has no employees and no materials, so
             // existing entries are never duplicated.
-            if (Employees.Any() || Materials.Any())
+            if (ReportModel == null || Employees.Any() || Materials.Any())
             {
                 return;
             }
@@ -1204,6 +1203,7 @@ namespace PelnoRio.Core.ViewModels.Reports
                     }
 
                     var reportEmployee = await _reportsService.CreateNewEmployeeDataAsync(ReportModel.Guid, employee);
+                    Employees.Add(reportEmployee);
 
                     // add also the profession if employee has one
                     if (!string.IsNullOrEmpty(reportEmployee.InrFunk))
@@ -1214,8 +1214,6 @@ namespace PelnoRio.Core.ViewModels.Reports
                             await this.AddProfessionDataToEmployeeAsync(function.Model, reportEmployee);
                         }
                     }
-
-                    Employees.Add(reportEmployee);
                 }
             }
         }
