@@ -197,7 +197,8 @@ namespace PelnoRio.Tests
             var form = StartReport(phone, "M200");
             var page = phone.Shown;
 
-            Run(phone, form.OpenTimeReportingViewCommand, AddEmployee(phone, form, "P1"));
+            var employee = AddEmployee(phone, form, "P1");
+            Run(phone, form.OpenTimeReportingViewCommand, employee);
             var times = (TimeReportingViewModel)phone.Until(() => phone.Shown as TimeReportingPage).BindingContext;
             var other = phone.Until(() => times.Items.FirstOrDefault(i => i.IsForeign));
             Assert.Equal((TimeSpan.FromHours(7), TimeSpan.FromHours(11.5)), (other.From.Value, other.To.Value));
@@ -219,6 +220,15 @@ namespace PelnoRio.Tests
             Assert.StartsWith("Reports of other mechanics already cover", Press(phone, "Cancel"));
             Assert.Same(page, phone.Shown);
             Assert.False(form.ReportModel.IsTransmitted);
+
+            // Deleting all entries leaves the other reports' entries on the sheet.
+            Run(phone, form.OpenTimeReportingViewCommand, employee);
+            times = (TimeReportingViewModel)phone.Until(() => phone.Shown as TimeReportingPage).BindingContext;
+            phone.Until(() => times.Items.Any(i => i.IsForeign) && times.Items.Any(i => !i.IsForeign));
+            Run(phone, times.DeleteAllCommand, null);
+            Assert.Equal("All existing entries will be deleted", Press(phone, "Delete"));
+            phone.Until(() => times.Items.All(i => i.IsForeign));
+            Assert.Equal((TimeSpan.FromHours(7), TimeSpan.FromHours(11.5)), times.Items.Select(i => (i.From.Value, i.To.Value)).Single());
         }
 
         [Fact]

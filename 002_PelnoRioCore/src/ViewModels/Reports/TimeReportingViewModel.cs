@@ -169,9 +169,9 @@ namespace PelnoRio.Core.ViewModels.Reports
             {
                 // Rows are cleared only after the service reports success, so a failed delete
                 // keeps the list in line with the stored data.
-                while (Items.Any())
+                foreach (var next in Items.Where(next => false == next.IsForeign).ToList())
                 {
-                    Items.RemoveAt(Items.Count - 1);
+                    Items.Remove(next);
                 }
 
                 InvalidateTotalDuration();
