@@ -94,19 +94,25 @@ namespace PelnoRio.Core.ViewModels.Reports
         }
 
         /// <summary>
-        /// The busy flag is set before the service call and cleared after it; if the call throws,
-        /// IsBusy stays true and SelectDateAsync will keep returning early.
+        /// The busy flag is set before the service call and cleared after it, also when the call
+        /// throws.
         /// </summary>
         public async Task RefreshReportAsync()
         {
             IsBusy = true;
-            // ConfigureAwait(false) means the following property changes may be raised off the UI
-            // thread.
-            EmployeesDataTable = await _workingHoursReportService.GetWorkingHoursReportData(ReportDate).ConfigureAwait(false);
-            // The table must be non-null here, or Rows throws; an empty table sets IsReportEmpty
-            // so the view can show its empty state.
-            IsReportEmpty = EmployeesDataTable.Rows.Count == 0;
-            IsBusy = false;
+            try
+            {
+                // ConfigureAwait(false) means the following property changes may be raised off the UI
+                // thread.
+                EmployeesDataTable = await _workingHoursReportService.GetWorkingHoursReportData(ReportDate).ConfigureAwait(false);
+                // The table must be non-null here, or Rows throws; an empty table sets IsReportEmpty
+                // so the view can show its empty state.
+                IsReportEmpty = EmployeesDataTable.Rows.Count == 0;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }
