@@ -205,8 +205,8 @@ namespace PelnoRio.Core.ViewModels.UserAuth
         }
 
         /// <summary>
-        /// The returned text is whatever the action sheet yields, which can be the cancel label;
-        /// this method does not map cancel to null.
+        /// The returned text is whatever the action sheet yields; choosing the cancel label
+        /// returns null.
         /// </summary>
         public async Task<string> Handle_PickDomain(IEnumerable<string> items)
         {
@@ -217,7 +217,7 @@ namespace PelnoRio.Core.ViewModels.UserAuth
                 buttons: items.ToArray()
             );
 
-            return action;
+            return action == Resources["LoginPageButtonCancel"] ? null : action;
         }
 
         private Task RestorePassordAsync()
