@@ -176,7 +176,8 @@ namespace PelnoRio.Core.ViewModels.Pickers
         {
             // Segment values outside the three handled ones throw here rather than showing an
             // empty list.
-            var all = SelectedSegment switch
+            var segment = SelectedSegment;
+            var all = segment switch
             {
                 ReportEmployeeDetailDataType.ProfessionData => (IEnumerable<IMultiPickerItemViewModelBase>)_functionData,
                 ReportEmployeeDetailDataType.Absences => _absencesData,
@@ -197,10 +198,16 @@ namespace PelnoRio.Core.ViewModels.Pickers
             }
             else
             {
-                Data = await Task.Run(() =>
+                var result = await Task.Run(() =>
                     all
                         .Where(next => (next as IFilterable).Apply(filter))
                         .ToList());
+
+                // A pass whose segment or filter changed meanwhile leaves Data as it is.
+                if (filter == FilterText && segment == SelectedSegment)
+                {
+                    Data = result;
+                }
             }
         }
 

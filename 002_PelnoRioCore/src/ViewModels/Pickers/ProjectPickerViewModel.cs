@@ -54,7 +54,7 @@ namespace PelnoRio.Core.ViewModels.Pickers
 				// Stored first because PerformFilterAsync reads FilterText.
 				SetProperty(ref _filterText, value);
 
-				// Not awaited, so the last filter to finish decides Data.
+				// Not awaited, so overlapping filters can finish out of order.
 				PerformFilterAsync().DiscardTask();
 			}
 		}
@@ -140,7 +140,11 @@ namespace PelnoRio.Core.ViewModels.Pickers
 			else
 			{
 				// Filtered on a worker thread into a new list.
-				Data = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+				var result = await Task.Run(() => allData.Where(next => next.Apply(filter)).ToList());
+				if (filter == FilterText && ReferenceEquals(allData, _allData))
+				{
+					Data = result;
+				}
 			}
 		}
 

@@ -47,8 +47,8 @@ namespace PelnoRio.Core.ViewModels.Pickers
             set
             {
                 SetProperty(ref _filterText, value);
-                // Each keystroke starts a new filter pass without awaiting it, so an earlier pass
-                // that finishes late could overwrite the result of a later one.
+                // Each keystroke starts a new filter pass without awaiting it; an earlier pass
+                // that finishes late leaves Data as it is.
                 PerformFilterAsync().DiscardTask();
             }
         }
@@ -121,9 +121,11 @@ namespace PelnoRio.Core.ViewModels.Pickers
             else
             {
                 // Matching runs off the UI thread, so a long list does not stall typing.
-                Data = await Task.Run(() => projects
+                var result = await Task.Run(() => projects
                   .Where(next => next.Apply(filter))
                   .ToList());
+                if (filter == FilterText && ReferenceEquals(projects, _allData))
+                    Data = result;
             }
         }
 

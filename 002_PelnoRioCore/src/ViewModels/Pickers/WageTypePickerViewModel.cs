@@ -125,10 +125,12 @@ namespace PelnoRio.Core.ViewModels.Pickers
             else
             {
                 // Matching runs off the UI thread. Overlapping passes started from FilterText are
-                // not ordered, so the last one to finish decides what is shown.
-                Data = await Task.Run(() => projects
+                // not ordered, so only a pass whose list and filter are still current is shown.
+                var result = await Task.Run(() => projects
                   .Where(next => next.Apply(filter))
                   .ToList());
+                if (filter == FilterText && ReferenceEquals(projects, _allData))
+                    Data = result;
             }
         }
 
