@@ -103,7 +103,7 @@ namespace PelnoRio.Core.Services.Reports
                 employeesData.Columns.Add("Group", typeof(string));
 
                 var favouriteEmployees = await sqlite.Table<UserFavoriteModel>().Where(fe =>
-                    (int)fe.RecordType == 1 && fe.SeldenorUserId == userId && fe.SeldenorDomain == domain).ToListAsync();
+                    fe.RecordType == FavoriteRecordType.Employee && fe.SeldenorUserId == userId && fe.SeldenorDomain == domain).ToListAsync();
 
                 // Details are grouped by InrPers, and the first detail supplies the name used in
                 // the column header.
