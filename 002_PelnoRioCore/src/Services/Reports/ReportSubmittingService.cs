@@ -90,8 +90,8 @@ namespace PelnoRio.Core.Services.Reports
                                                                     next.ReportGuid == reportGuid)
                                                      .ToListAsync()
                                                      .ConfigureAwait(false);
-                        // Every stored checklist row is sent as checked, whatever its stored
-                        // state.
+                        // Only checked items are stored, so every stored checklist row is sent
+                        // as checked.
                         var chechlistData = checklistItemsData.Select(x =>
                                                                           new
                                                                               ActivityChecklistRequestItemModel
