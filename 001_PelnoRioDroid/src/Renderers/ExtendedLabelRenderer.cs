@@ -132,7 +132,7 @@ namespace PelnoRio.Droid.Renderers
         /// </summary>
         private void UpdateGravity()
         {
-            ((Android.Widget.TextView)Control).Gravity = Element.HorizontalTextAlignment.ToHorizontalGravityFlags()
+            Control.Gravity = Element.HorizontalTextAlignment.ToHorizontalGravityFlags()
                 | Element.VerticalTextAlignment.ToVerticalGravityFlags();
             RequestLayout();
         }
