@@ -261,8 +261,7 @@ namespace PelnoRio.Core.Services.Trackers
 
                 try
                 {
-                    var bytes = System.Convert.FromBase64String(icon.Image);
-                    return bytes;
+                    return System.Convert.FromBase64String(icon.Image);
                 }
                 catch
                 {

@@ -188,8 +188,7 @@ namespace PelnoRio.Core.ViewModels.Documents
             if (value == null || ImageFiles == null)
                 return false;
 
-            var tmp = ImageFiles.GroupBy(x => x.FileName.Value).Any(group => group.Count() > 1 && group.Key == value);
-            return !tmp;
+            return !ImageFiles.GroupBy(x => x.FileName.Value).Any(group => group.Count() > 1 && group.Key == value);
         }
     }
 }
