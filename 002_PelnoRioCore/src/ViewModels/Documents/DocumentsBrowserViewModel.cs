@@ -128,12 +128,12 @@ namespace PelnoRio.Core.ViewModels.Documents
         {
             _rootDocuments = parameter.Documents;
 
-            // With a preselected item the root list is not shown here. ViewAppeared opens that
-            // item instead, because navigating from Prepare happens before the view exists.
+            // The root list is shown even with a preselected item, so a preselected file leaves
+            // it behind once opened. ViewAppeared opens that item, because navigating from Prepare
+            // happens before the view exists.
             if (parameter.Preselected != null)
 	            PreselectedDocument = parameter.Preselected;
-            else
-				SetDisplayedDocuments(_rootDocuments);
+            SetDisplayedDocuments(_rootDocuments);
 
             Title = parameter.BrowserTitle;
             Container = parameter.Container;
